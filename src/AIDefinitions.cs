@@ -1,0 +1,118 @@
+using System;
+
+/// <summary>
+/// Unity serializes these by field name, so renaming a field drops its saved inspector value.
+/// </summary>
+[Serializable]
+public class AIDefinitions
+{
+    public DamageDefinitions damage;
+    public DistanceDefinitions distance;
+    public DesirabilityDefinitions desirability;
+    public HealthDefinitions health;
+    public SpeedDefinitions speed;
+}
+
+/// <summary>
+/// The levels rise in steps of 0.05, from 0.05 to 0.25.
+/// </summary>
+[Serializable]
+public class DamageDefinitions
+{
+    public float veryWeak = 0.05f;
+    public float weak = 0.1f;
+    public float medium = 0.15f;
+    public float strong = 0.2f;
+    public float veryStrong = 0.25f;
+}
+
+[Serializable]
+public class DistanceDefinitions
+{
+    public float veryClose = 0.05f;
+    public float close = 0.25f;
+    public float mid = 0.5f;
+    public float far = 0.75f;
+    public float veryFar = 0.95f;
+}
+
+[Serializable]
+public class DesirabilityDefinitions
+{
+    public float theWorstOption = 0;
+    public float veryUndesirable = 0.15f;
+    public float undesirable = 0.3f;
+    public float notBad = 0.45f;
+    public float desirable = 0.6f;
+    public float veryDesirable = 0.8f;
+    public float theBestOption = 1;
+}
+
+/// <summary>
+/// Values run from dead at 0 to healthy at 1. Field order does not follow value order.
+/// </summary>
+[Serializable]
+public class HealthDefinitions
+{
+    public float dead = 0;
+    public float healthy = 1;
+    public float scratched = 0.9f;
+    public float lightlyWounded = 0.8f;
+    public float moderatelyWounded = 0.6f;
+    public float seriouslyWounded = 0.4f;
+    public float criticallyWounded = 0.2f;
+    public float almostDead = 0.1f;
+}
+
+/// <summary>
+/// timeBetweenDecisions has no initializer, so it starts at 0.
+/// </summary>
+[Serializable]
+public class AIAdvancedOptions
+{
+    public float timeBetweenActions = 0.05f;
+    public float aggressiveness = 0.5f;
+    public float ruleCompliance = 0.9f;
+    public float comboEfficiency = 1;
+    public float timeBetweenDecisions;
+    public float movementDuration = 0.1f;
+    public AIDesirability defaultDesirability;
+    public bool playRandomMoves;
+    public AIAttackDesirabilityCalculation attackDesirabilityCalculation = AIAttackDesirabilityCalculation.Max;
+
+    /// <summary>
+    /// Created inline so a new instance never has a null reaction set.
+    /// </summary>
+    public AIReactionParameters reactionParameters = new AIReactionParameters();
+}
+
+[Serializable]
+public class AIReactionParameters
+{
+    public bool attackWhenEnemyIsBlocking = true;
+    public bool stopBlockingWhenEnemyIsStunned = true;
+    public bool attackWhenEnemyIsDown = false;
+    public bool inputWhenBlocking = true;
+    public bool inputWhenStunned = true;
+    public bool inputWhenDown = false;
+    public bool enableAttackTypeFilter = true;
+    public bool enableGaugeFilter = true;
+    public bool enableAttackSpeedFilter = false;
+    public bool enableDistanceFilter = true;
+    public bool enableDamageFilter = true;
+    public bool enableHitConfirmTypeFilter = true;
+    public bool enableHitTypeFilter = true;
+}
+
+/// <summary>
+/// Unlike the other sets, these go above 1, up to 7.
+/// </summary>
+[Serializable]
+public class SpeedDefinitions
+{
+    public float verySlow = 0.5f;
+    public float slow = 1;
+    public float normal = 3;
+    public float fast = 5;
+    public float veryFast = 7;
+}

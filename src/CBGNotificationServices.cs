@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Declares no fields or methods; it adds no behaviour.
+/// </summary>
+public class CBGNotificationServices {
+}
