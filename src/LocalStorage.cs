@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Text;
 using UnityEngine;
-using AI4Unity.Fuzzy;
 
 //base class MonoBehavior
 internal class LocalStorage : MonoBehaviour {

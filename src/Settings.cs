@@ -1,15 +1,12 @@
 using UnityEngine;
 using System.Linq;
 using System;
-using LatihanKeyboard;
-using Player;
 using FENLEDEX;
 using UnityEngine.UI;
 using Text = UnityEngine.UI.Text;
 using Image = UnityEngine.UI.Image;
 using Assets;
 using Assets.FENLEDEX;
-using Assets.FENLEDEX.DataManagers;
 
 
 public class Settings : MonoBehaviour

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
 using FENLEDEX;
-using Thinksquirrel.WUnderline;
 using Assets;
 using Assets.FENLEDEX;
 

@@ -8,7 +8,7 @@ using CodeStage.AntiCheat.ObscuredTypes;
 /// <summary>
 /// blocks[0] must be a WeaponBlock and blocks[1..3] the three tiers.
 /// </summary>
-public class WeaponMenuScript : MonoBehaviour {
+public class UpgradeWindowScript : MonoBehaviour {
     public GameObject weaponBlockResource;
     public GameObject superPunch1Block;
     public GameObject superPunch2Block;
@@ -24,8 +24,8 @@ public class WeaponMenuScript : MonoBehaviour {
 
     public Text currentSpPointsField;
 
-    public static WeaponMenuScript mInstance = null;
-    public static WeaponMenuScript instance {
+    public static UpgradeWindowScript mInstance = null;
+    public static UpgradeWindowScript instance {
         get {
             return mInstance;
         }
@@ -140,7 +140,7 @@ public class WeaponMenuScript : MonoBehaviour {
     public void OnIconClick(GameObject icon) {
     }
 
-    public static UpgradeTimer CreateUpgradeTimer(string _characterId, int _styleIndex, int _levelIndex, int _stageIndex, int _starsCount, BlockIconType _blockType, int _upgradeTime, WeaponMenuScript _script) {
+    public static UpgradeTimer CreateUpgradeTimer(string _characterId, int _styleIndex, int _levelIndex, int _stageIndex, int _starsCount, BlockIconType _blockType, int _upgradeTime, UpgradeWindowScript _script) {
         UpgradeTimer timer = new UpgradeTimer();
         timer.Create(_characterId, _styleIndex, _levelIndex, _stageIndex, _starsCount, _blockType, _upgradeTime, null);
         timersHashes = new Dictionary<string, UpgradeTimer>();
