@@ -60,6 +60,7 @@ class SuperPunchBlock {
         LockObject = block.transform.FindChild("LockObject");
 
         UpgradeBtn = block.transform.FindChild("UpgradeButton");
+        selectRect = block.transform.FindChild("SelectRect");
         
         Damage_1 = GetTextField("Damage_1", damageBarObject);
         Damage_2 = GetTextField("Damage_2", damageBarObject);
@@ -156,7 +157,7 @@ class SuperPunchBlock {
             UpdateButtonCoins();
         }
 
-        bool isTimerActive = time > 0;
+        isTimerActive = time > 0;
         SkipImage.gameObject.SetActive(isTimerActive);
         SkipPriceValue.gameObject.SetActive(isTimerActive);
 
@@ -223,7 +224,9 @@ class SuperPunchBlock {
     }
 
     public void UpdateTimerAfterPause() {
-       
+        int time = UpgradeWindowScript.GetTimerTime(blockKey);
+        isTimerActive = time > 0;
+        SetTimerTimeIfExists(time);
     }
 
     public string BlockKey {
@@ -261,8 +264,8 @@ class SuperPunchBlock {
     }
 
     public void OnTimerFinish() {
-      
-
+        isTimerActive = false;
+        UpdateTimer(0);
     }
     public int GetUpgradeTime() {
         return upgradeTimeValue;

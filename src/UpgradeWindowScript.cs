@@ -23,6 +23,18 @@ public class UpgradeWindowScript : MonoBehaviour {
     public Image style2Rect;
 
     public Text currentSpPointsField;
+    public Material greyScaleMaterial;
+
+    /// <summary>
+    /// Set from greyScaleMaterial in Start, so the blocks can grey their buttons.
+    /// </summary>
+    public static Material greyScaleMaterialFilter;
+
+    /// <summary>
+    /// The gold price of skipping a running upgrade: one gold for each started span of this many
+    /// seconds.
+    /// </summary>
+    private const int SKIP_SECONDS_PER_GOLD = 60;
 
     public static UpgradeWindowScript mInstance = null;
     public static UpgradeWindowScript instance {
@@ -33,6 +45,10 @@ public class UpgradeWindowScript : MonoBehaviour {
 
     private int selectedStyleIndex = -1;
     private int selectedStageIndex = -1;
+
+    public int SelectedStyleIndex {
+        get { return selectedStyleIndex; }
+    }
 
     private SuperPunchBlock[] blocks;
     private Dictionary<string, SuperPunchBlock> blocksHashes = null;
@@ -50,7 +66,34 @@ public class UpgradeWindowScript : MonoBehaviour {
     public static void ShowMenu(Canvas canvas) {
     }
 
+    public static void ShowWindow() {
+        GameObject window = Instantiate(Resources.Load<GameObject>("Upgrade-Window-Canvas")) as GameObject;
+        window.GetComponent<RectTransform>().localScale = Vector3.one;
+    }
+
+    /// <summary>
+    /// Opens on the current character's selected style with the weapon block selected.
+    /// </summary>
     void Start() {
+        mInstance = this;
+        greyScaleMaterialFilter = greyScaleMaterial;
+        characterManager = UserDataManager.Instance.GetCharacterManager();
+        blocksHashes = new Dictionary<string, SuperPunchBlock>();
+        blocks = new SuperPunchBlock[] {
+            new WeaponBlock(weaponBlockResource, this),
+            new SuperPunchBlock(superPunch1Block, this),
+            new SuperPunchBlock(superPunch2Block, this),
+            new SuperPunchBlock(superPunch3Block, this)
+        };
+
+        foreach (Text caption in GetComponentsInChildren<Text>(true)) {
+            if (caption.name == Localizator.UPGRADES || caption.name == Localizator.FIGHT_STYLE || caption.name == Localizator.SUPERSTRIKES) {
+                caption.text = Localizator.Translate(caption.name);
+            }
+        }
+
+        SelectStyle(SuperPunchManager.Instance.GetStyleIndexByKey(characterManager.SelectedStyle));
+        SelectBlockByIndex(0);
     }
 
 
@@ -135,20 +178,104 @@ public class UpgradeWindowScript : MonoBehaviour {
 
     public void OnStyleBtnClick(int styleIndex) {
         SelectStyle(styleIndex);
+        UpdateBtnUpgrade();
     }
 
+    /// <summary>
+    /// icon is the clicked block's root object.
+    /// </summary>
     public void OnIconClick(GameObject icon) {
+        GameObject[] blockObjects = { weaponBlockResource, superPunch1Block, superPunch2Block, superPunch3Block };
+        int index = System.Array.IndexOf(blockObjects, icon);
+        if (index >= 0) {
+            SoundController.PlayOneShot("Button");
+            SelectBlockByIndex(index);
+        }
     }
 
     public static UpgradeTimer CreateUpgradeTimer(string _characterId, int _styleIndex, int _levelIndex, int _stageIndex, int _starsCount, BlockIconType _blockType, int _upgradeTime, UpgradeWindowScript _script) {
+        if (timersHashes == null) {
+            timersHashes = new Dictionary<string, UpgradeTimer>();
+        }
+        // User data is initialized again after a sync; a timer already running for the key is kept.
+        string key = SuperPunchBlock.CreateKey(_characterId, FENLEDEX.SuperPunchConfig.STYLE_ID + _styleIndex, FENLEDEX.SuperPunchConfig.LEVEL_ID + _levelIndex,
+                                               FENLEDEX.SuperPunchConfig.STAGE_ID + _stageIndex, "STAR_" + _starsCount, _blockType);
+        if (timersHashes.ContainsKey(key) && timersHashes[key].GetTimerTime() > 0) {
+            return timersHashes[key];
+        }
         UpgradeTimer timer = new UpgradeTimer();
         timer.Create(_characterId, _styleIndex, _levelIndex, _stageIndex, _starsCount, _blockType, _upgradeTime, null);
-        timersHashes = new Dictionary<string, UpgradeTimer>();
-        timersHashes.Add(timer.HashKey, timer);
+        timersHashes[timer.HashKey] = timer;
         return timer;
     }
 
+    /// <summary>
+    /// Starts the selected block's upgrade for skill points, or skips its running upgrade for gold.
+    /// </summary>
     public void OnUpgradeButonClick() {
+        if (selectedBlock == null) {
+            return;
+        }
+        SoundController.PlayOneShot("Button");
+        int time = GetTimerTime(selectedBlock.BlockKey);
+        if (time > 0) {
+            SkipUpgrade(time);
+        } else if (time == -1) {
+            StartUpgrade();
+        }
+        UpdateWindow();
+        UpdateBtnUpgrade();
+    }
+
+    /// <summary>
+    /// The end time is stored in the character's data, so the upgrade survives a restart
+    /// (UserDataManager.CheckUpgradesTimers).
+    /// </summary>
+    private void StartUpgrade() {
+        string spType = selectedBlock.SpType.ToString();
+        if (!CanBuyUpgrade(selectedBlock.SpType, selectedBlock.SpValue)) {
+            // Only prompts the tutorial hint.
+            UserDataManager.Instance.WithdrawSkillPoints(spType, selectedBlock.SpValue);
+            return;
+        }
+        string characterId = GetCharacterID();
+        int seconds = selectedBlock.GetUpgradeTime();
+        long endTime = Utilities.GetTimeShiftInSeconds(seconds);
+        FENLEDEX.CharacterData character = UserDataManager.Instance.GetCharacterById(characterId);
+        if (selectedBlock.BlockType == BlockIconType.Weapon) {
+            character.weaponData[GetSelectedStyleKey()].upgradeTime = endTime;
+        } else {
+            character.superPunchData.styles[selectedStyleIndex].stages[selectedBlock.Stage].upgradeTime = endTime;
+        }
+        // Saves the user data.
+        UserDataManager.Instance.WithdrawSkillPoints(spType, selectedBlock.SpValue);
+
+        UpgradeTimer timer = CreateUpgradeTimer(characterId, selectedStyleIndex, selectedBlock.Level, selectedBlock.Stage, selectedBlock.Stars,
+                                                selectedBlock.BlockType, seconds, this);
+        ManagerPushNotification.UpgradeNotification(timer.HashKey, seconds, selectedBlock.BlockType);
+    }
+
+    private void SkipUpgrade(int time) {
+        int price = PremiumCountForSkip(time);
+        if (!UserDataManager.Instance.CanBuyForGold(price)) {
+            return;
+        }
+        UserDataManager.Instance.WithdrawPremiumCurrency(price);
+
+        string key = selectedBlock.BlockKey;
+        timersHashes[key].Stop();
+        UpgradeParams upgrade = new UpgradeParams();
+        upgrade.Create(GetCharacterID(), selectedStyleIndex, selectedBlock.Level, selectedBlock.Stage, selectedBlock.Stars, selectedBlock.BlockType, 0, null);
+        upgrade.ProcessUpgradeFinish();
+        OnUpgradeTimerFinish(key);
+    }
+
+    public static int PremiumCountForSkip(int seconds) {
+        return (seconds + SKIP_SECONDS_PER_GOLD - 1) / SKIP_SECONDS_PER_GOLD;
+    }
+
+    public static bool CanBuyUpgrade(FENLEDEX.SkillPointType type, int count) {
+        return UserDataManager.Instance.CanTakeSkillPoints(type.ToString(), count);
     }
 
     public FENLEDEX.CharacterSuperPunchStylesData GetSelectedStyle() {
@@ -156,12 +283,15 @@ public class UpgradeWindowScript : MonoBehaviour {
     }
 
     private void OnApplicationPause(bool pauseStatus) {
-        if (pauseStatus || blocks == null) {
+        if (pauseStatus || blocks == null || timersHashes == null) {
             return;
         }
 
         foreach (KeyValuePair<string, UpgradeTimer> pair in timersHashes) {
             pair.Value.UpdateAfterPause();
+        }
+        foreach (SuperPunchBlock block in blocks) {
+            block.UpdateTimerAfterPause();
         }
     }
 
@@ -206,6 +336,7 @@ public class UpgradeWindowScript : MonoBehaviour {
     /// </summary>
     public void OnTimerFinished(string key) {
         if (blocksHashes.ContainsKey(key)) {
+            blocksHashes[key].OnTimerFinish();
             UpdateWindow();
             UpdateBtnUpgrade();
         }
@@ -214,14 +345,35 @@ public class UpgradeWindowScript : MonoBehaviour {
         }
     }
 
+    /// <summary>
+    /// The window's button shows the selected block's SP cost, or its skip price while its upgrade
+    /// runs, and is greyed when that cannot be paid.
+    /// </summary>
     private void UpdateBtnUpgrade() {
+        if (selectedBlock == null) {
+            return;
+        }
+        selectedBlock.CheckUpgradeButtonEnableState();
+        int time = GetTimerTime(selectedBlock.BlockKey);
+        bool canPay;
+        if (time > 0) {
+            int price = PremiumCountForSkip(time);
+            upgradeBtnSpAmount.text = price.ToString();
+            upgradeBtnSpType.text = Localizator.Translate(Localizator.SKIP_FOR);
+            canPay = UserDataManager.Instance.GetPremiumCount() >= price;
+        } else {
+            upgradeBtnSpAmount.text = selectedBlock.SpValue.ToString();
+            upgradeBtnSpType.text = selectedBlock.SpType.ToString();
+            canPay = CanBuyUpgrade(selectedBlock.SpType, selectedBlock.SpValue);
+        }
+        upgradeBtn.GetComponent<Image>().material = canPay ? null : greyScaleMaterialFilter;
     }
 
     /// <summary>
     /// -1 means no timer, the same convention the blocks use.
     /// </summary>
-    private int GetTimerTime(string key) {
-        if (timersHashes.ContainsKey(key)) {
+    public static int GetTimerTime(string key) {
+        if (timersHashes != null && timersHashes.ContainsKey(key)) {
             return timersHashes[key].GetTimerTime();
         }
         return -1;

@@ -1,0 +1,9 @@
+using CodeStage.AntiCheat.ObscuredTypes;
+
+namespace FENLEDEX
+{
+	public class GlobalMapStageConfig
+	{
+		public ObscuredInt levelsCount;
+	}
+}
