@@ -36,4 +36,12 @@ public class PremiumCurrencyPanelScript : MonoBehaviour
         }
         AddPremiumBtn.gameObject.SetActive(!flag);
     }
+
+    /// <summary>
+    /// The panel outlives scenes but the shop does not, so a scene load shows the button again.
+    /// </summary>
+    void OnLevelWasLoaded()
+    {
+        AddPremiumBtn.gameObject.SetActive(true);
+    }
 }

@@ -26,7 +26,6 @@ public class HitBox
 
 public class MoveInfo
 {
-    public string moveName;
     public AnimationClip animationClip;
 }
 

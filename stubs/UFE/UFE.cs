@@ -223,7 +223,7 @@ public class UFE : MonoBehaviour
 
     internal static MoveInfo NewMove(string moveName)
     {
-        return new MoveInfo { moveName = moveName, animationClip = new AnimationClip { name = moveName } };
+        return new MoveInfo { animationClip = new AnimationClip { name = moveName } };
     }
 
     internal static void FireMove(MoveInfo move, CharacterInfo player) { Fire(ref OnMove, h => h(move, player)); }

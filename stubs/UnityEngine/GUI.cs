@@ -1,93 +1,92 @@
 // Stand-in for Unity's immediate-mode GUI (GUI, GUILayout, GUILayoutUtility, GUIContent, GUISkin, GUIStyle): nothing is drawn; labels and buttons are recorded for Engine.Screen() (headless, for running the game's scripts here).
-namespace UnityEngine
+namespace UnityEngine;
+
+public class GUIContent
 {
-    public class GUIContent
+    public string text;
+    public GUIContent(string text) => this.text = text;
+}
+
+public class GUIStyle
+{
+    public int fontSize;
+}
+
+public class GUISkin : ScriptableObject
+{
+    public GUIStyle label = new GUIStyle();
+    public GUIStyle button = new GUIStyle();
+    public GUIStyle box = new GUIStyle();
+}
+
+public sealed class GUILayoutOption
+{
+    internal readonly float value;
+    internal GUILayoutOption(float value) => this.value = value;
+}
+
+public static class GUI
+{
+    static GUISkin skinInUse;
+    public static bool enabled = true;
+    public static Color color = Color.white;
+
+    // Setting null restores the default skin, as in Unity.
+    public static GUISkin skin { get { return skinInUse ?? (skinInUse = ScriptableObject.CreateInstance<GUISkin>()); } set { skinInUse = value; } }
+
+    internal static void Reset()
     {
-        public string text;
-        public GUIContent(string text) { this.text = text; }
+        skinInUse = null;
+        enabled = true;
+        color = Color.white;
     }
 
-    public class GUIStyle
+    // A button is pressed when the host asked for its label (Engine.PressGui); it returns true once.
+    internal static bool Press(string text)
     {
-        public int fontSize;
+        Engine.gui.Add("[gui button] " + Engine.OneLine(text) + (enabled ? "" : " (disabled)"));
+        if (!enabled || Engine.guiPress == null || Engine.guiPress != text) return false;
+        Engine.guiPress = null;
+        Engine.guiPressed = true;
+        return true;
+    }
+    internal static void Show(string text)
+    {
+        if (!string.IsNullOrWhiteSpace(text)) Engine.gui.Add("[gui] " + Engine.OneLine(text));
     }
 
-    public class GUISkin : ScriptableObject
+    public static bool Button(Rect position, string text) => Press(text);
+    public static bool Button(Rect position, GUIContent content) => Press(content.text);
+    public static void Label(Rect position, string text) => Show(text);
+    public static void Label(Rect position, GUIContent content) => Show(content.text);
+    public static void Box(Rect position, string text) => Show(text);
+    public static void DrawTexture(Rect position, Texture image) { }
+    public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { }
+    public static void BeginGroup(Rect position) { }
+    public static void EndGroup() { }
+}
+
+public static class GUILayout
+{
+    public static bool Button(string text, params GUILayoutOption[] options) => GUI.Press(text);
+    public static void Label(string text, params GUILayoutOption[] options) => GUI.Show(text);
+    public static string TextArea(string text, params GUILayoutOption[] options)
     {
-        public GUIStyle label = new GUIStyle();
-        public GUIStyle button = new GUIStyle();
-        public GUIStyle box = new GUIStyle();
+        GUI.Show(text);
+        return text;
     }
+    public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) => value;
+    public static void BeginHorizontal(params GUILayoutOption[] options) { }
+    public static void EndHorizontal() { }
+    public static void BeginVertical(params GUILayoutOption[] options) { }
+    public static void EndVertical() { }
+    public static void FlexibleSpace() { }
+    public static void Space(float pixels) { }
+    public static GUILayoutOption Width(float width) => new GUILayoutOption(width);
+    public static GUILayoutOption Height(float height) => new GUILayoutOption(height);
+}
 
-    public sealed class GUILayoutOption
-    {
-        internal readonly float value;
-        internal GUILayoutOption(float value) { this.value = value; }
-    }
-
-    public static class GUI
-    {
-        static GUISkin skinInUse;
-        public static bool enabled = true;
-        public static Color color = Color.white;
-
-        // Setting null restores the default skin, as in Unity.
-        public static GUISkin skin { get { return skinInUse ?? (skinInUse = ScriptableObject.CreateInstance<GUISkin>()); } set { skinInUse = value; } }
-
-        internal static void Reset()
-        {
-            skinInUse = null;
-            enabled = true;
-            color = Color.white;
-        }
-
-        // A button is pressed when the host asked for its label (Engine.PressGui); it returns true once.
-        internal static bool Press(string text)
-        {
-            Engine.gui.Add("[gui button] " + text + (enabled ? "" : " (disabled)"));
-            if (!enabled || Engine.guiPress == null || Engine.guiPress != text) return false;
-            Engine.guiPress = null;
-            Engine.guiPressed = true;
-            return true;
-        }
-        internal static void Show(string text)
-        {
-            if (!string.IsNullOrEmpty(text)) Engine.gui.Add("[gui] " + text);
-        }
-
-        public static bool Button(Rect position, string text) { return Press(text); }
-        public static bool Button(Rect position, GUIContent content) { return Press(content.text); }
-        public static void Label(Rect position, string text) { Show(text); }
-        public static void Label(Rect position, GUIContent content) { Show(content.text); }
-        public static void Box(Rect position, string text) { Show(text); }
-        public static void DrawTexture(Rect position, Texture image) { }
-        public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { }
-        public static void BeginGroup(Rect position) { }
-        public static void EndGroup() { }
-    }
-
-    public static class GUILayout
-    {
-        public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Press(text); }
-        public static void Label(string text, params GUILayoutOption[] options) { GUI.Show(text); }
-        public static string TextArea(string text, params GUILayoutOption[] options)
-        {
-            GUI.Show(text);
-            return text;
-        }
-        public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) { return value; }
-        public static void BeginHorizontal(params GUILayoutOption[] options) { }
-        public static void EndHorizontal() { }
-        public static void BeginVertical(params GUILayoutOption[] options) { }
-        public static void EndVertical() { }
-        public static void FlexibleSpace() { }
-        public static void Space(float pixels) { }
-        public static GUILayoutOption Width(float width) { return new GUILayoutOption(width); }
-        public static GUILayoutOption Height(float height) { return new GUILayoutOption(height); }
-    }
-
-    public static class GUILayoutUtility
-    {
-        public static Rect GetRect(float width, float height, params GUILayoutOption[] options) { return new Rect(0f, 0f, width, height); }
-    }
+public static class GUILayoutUtility
+{
+    public static Rect GetRect(float width, float height, params GUILayoutOption[] options) => new Rect(0f, 0f, width, height);
 }

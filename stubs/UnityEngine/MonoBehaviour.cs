@@ -3,66 +3,59 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-namespace UnityEngine
+namespace UnityEngine;
+
+public class MonoBehaviour : Behaviour
 {
-    public class MonoBehaviour : Behaviour
+    [NonSerialized] internal bool awoken, started, onEnabled;
+
+    public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine, null);
+    // Private methods count too, as in Unity.
+    public Coroutine StartCoroutine(string methodName)
     {
-        [NonSerialized] internal bool awoken, started, onEnabled;
-
-        public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            object[] args = value == null ? new object[0] : new[] { value };
-            var m = Engine.FindMethod(GetType(), methodName, args.Length);
-            if (m == null)
-            {
-                Debug.LogError("Coroutine '" + methodName + "' couldn't be started: no such method on " + GetType().Name);
-                return null;
-            }
-            return Engine.StartCoroutine(this, Engine.Call(this, m, args) as IEnumerator, methodName);
-        }
-
-        public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(c => ReferenceEquals(c.owner, this) && c.root == routine); }
-        public void StopCoroutine(string methodName) { Engine.StopCoroutines(c => ReferenceEquals(c.owner, this) && c.method == methodName); }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopAllCoroutines() { Engine.StopCoroutines(c => ReferenceEquals(c.owner, this)); }
-
-        public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, 0f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { Engine.CancelInvokes(this, null); }
-        public void CancelInvoke(string methodName) { Engine.CancelInvokes(this, methodName); }
-        public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
+        var m = Engine.FindMethod(GetType(), methodName, 0);
+        if (m != null) return Engine.StartCoroutine(this, Engine.Call(this, m) as IEnumerator, methodName);
+        Debug.LogError("Coroutine '" + methodName + "' couldn't be started: no such method on " + GetType().Name);
+        return null;
     }
 
-    public class YieldInstruction { }
+    public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(c => ReferenceEquals(c.owner, this) && c.root == routine);
+    public void StopCoroutine(string methodName) => Engine.StopCoroutines(c => ReferenceEquals(c.owner, this) && c.method == methodName);
+    public void StopAllCoroutines() => Engine.StopCoroutines(c => ReferenceEquals(c.owner, this));
 
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal float seconds;
-        public WaitForSeconds(float seconds) { this.seconds = seconds; }
-    }
+    public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time, 0f);
+    public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.AddInvoke(this, methodName, time, repeatRate);
+    public void CancelInvoke() => Engine.CancelInvokes(this, null);
+    public void CancelInvoke(string methodName) => Engine.CancelInvokes(this, methodName);
+}
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
+public class YieldInstruction { }
 
-    public sealed class Coroutine : YieldInstruction
-    {
-        internal MonoBehaviour owner;
-        internal string method;
-        internal IEnumerator root;
-        internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        internal object wait;
-        internal float resumeAt;
-        internal int yieldFrame;
-        internal bool done;
-    }
+public sealed class WaitForSeconds : YieldInstruction
+{
+    internal readonly float seconds;
+    public WaitForSeconds(float seconds) => this.seconds = seconds;
+}
 
-    // A scene load in progress (Application.LoadLevelAsync): progress rises over a few frames, then the scene loads.
-    public class AsyncOperation : YieldInstruction
-    {
-        internal string level;
-        internal int frames;
-        public bool isDone { get; internal set; }
-        public float progress { get; internal set; }
-    }
+public sealed class WaitForEndOfFrame : YieldInstruction { }
+
+public sealed class Coroutine : YieldInstruction
+{
+    internal MonoBehaviour owner;
+    internal string method;
+    internal IEnumerator root;
+    internal Stack<IEnumerator> stack = new();
+    internal object wait;
+    internal float resumeAt;
+    internal int yieldFrame;
+    internal bool done;
+}
+
+// A scene load in progress (Application.LoadLevelAsync): progress rises over a few frames, then the scene loads.
+public class AsyncOperation : YieldInstruction
+{
+    internal string level;
+    internal int frames;
+    public bool isDone { get; internal set; }
+    public float progress { get; internal set; }
 }
