@@ -17,7 +17,20 @@ static class PlayerProcess
         return folder;
     }
 
-    public static string Run(string dataFolder, string commands, string options = "", int seed = 1)
+    /// <summary>
+    /// A copy of the game-server stand-in's data file with one settings flag changed, for a run through
+    /// FENNEC_SERVER_DATA.
+    /// </summary>
+    public static string ServerDataWithSetting(string dataFolder, string flag, bool value)
+    {
+        var data = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "stubs", "Fennec", "server.json")));
+        data["settings"][flag] = value;
+        string path = Path.Combine(dataFolder, "server.json");
+        File.WriteAllText(path, data.ToString());
+        return path;
+    }
+
+    public static string Run(string dataFolder, string commands, string options = "", int seed = 1, string serverData = null)
     {
         string script = Path.Combine(dataFolder, "script.txt");
         File.WriteAllText(script, commands.Replace("; ", "\n"));
@@ -27,6 +40,10 @@ static class PlayerProcess
             RedirectStandardError = true,
             UseShellExecute = false,
         };
+        if (serverData != null)
+        {
+            start.Environment["FENNEC_SERVER_DATA"] = serverData;
+        }
         foreach (string arg in new[] { Path.Combine(AppContext.BaseDirectory, "Player.dll"), "--data", dataFolder, "--seed", seed.ToString() })
         {
             start.ArgumentList.Add(arg);
