@@ -8,7 +8,7 @@ using UnityEngine;
 static class Program
 {
     const string Usage = "usage: Player [--data DIR] [--seed N] [--offline] [SCRIPT]\n" +
-        "commands: click NAME | type NAME TEXT | gui LABEL | key KEY | wait SECONDS | scene NAME | screen | quit";
+        "commands: click NAME | type NAME TEXT | gui LABEL | key KEY | wait SECONDS | pause | online | scene NAME | screen | quit";
 
     static int Main(string[] args)
     {
@@ -73,6 +73,13 @@ static class Program
                 return true;
             case "wait":
                 Engine.Step(float.Parse(argument, CultureInfo.InvariantCulture));
+                return true;
+            case "pause":
+                Engine.Pause(true);
+                Engine.Pause(false);
+                return true;
+            case "online":
+                Fennec.Server.GameServer.Reachable = true;
                 return true;
             case "scene":
                 Application.LoadLevel(argument);

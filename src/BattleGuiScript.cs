@@ -56,6 +56,9 @@ public class BattleGuiScript : MonoBehaviour
 		// The score bar's own Start may not have run yet; the bar is drawn full until the score moves.
 		scoreText.text = LevelManager.instance.MaxScoreCount ().ToString ();
 		UFE.StartGame ();
+		// The player's fighter is on the stage now: it takes the selected style's weapons.
+		CharacterManager player = UserDataManager.Instance.GetCharacterManager ();
+		player.SetSelectedWeapon (player.SelectedStyle);
 	}
 
 	void OnDestroy ()

@@ -138,6 +138,7 @@ public class CharacterManager
             if (weapons != null)
             {
                 weapons.SetWeaponStyle(styleId);
+                weapons.EquipWeapon(Weapons.WeaponsAssignments.BOTH);
             }
         }
     }

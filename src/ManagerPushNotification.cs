@@ -157,8 +157,7 @@ public class ManagerPushNotification : MonoBehaviour
                     {
                         PlayerPrefs.DeleteKey(Instance.PushKey(i));
                         PlayerPrefs.Save();
-                        // The counter is decremented but slots are not renumbered.
-                        Instance.CountOfPushes(-1);
+                        // The counter stays: it numbers the slots, and later slots must stay in the scans.
                         PushNotificationANDROID.CancelNotification(Int32.Parse(arr[0]));
                         Debug.LogError(Instance.PushKey(i) + " delete - " + value);
                         // Rebuilds every reminder after removing one entry.

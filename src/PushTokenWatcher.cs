@@ -1,13 +1,18 @@
 using UnityEngine;
 
 /// <summary>
-/// Sits beside ManagerPushNotification and receives the device push token from the native push
-/// plugin (sent as a message to this object).
+/// Sits beside ManagerPushNotification and watches the device's push plugin until it has a push
+/// token, then hands it on once; the start's authentication sends it to the server.
 /// </summary>
 public class PushTokenWatcher : MonoBehaviour
 {
-    public void OnTokenReceived(string token)
+    void Update()
     {
-        ManagerPushNotification.TokenRecieve(token);
+        string token = new AndroidJavaClass(ManagerPushNotification.PackageName + ".LocalNotify").CallStatic<string>("GetPushToken");
+        if (!string.IsNullOrEmpty(token))
+        {
+            ManagerPushNotification.TokenRecieve(token);
+            enabled = false;
+        }
     }
 }

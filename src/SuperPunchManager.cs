@@ -1,12 +1,12 @@
 using System.Collections.Generic;
-using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using FENLEDEX;
 
 /// <summary>
-/// The heroes' super-punch configs: the copy the server last sent (ObscuredPrefs
-/// "HEROSuperPunchConfig"), otherwise Resources "Configs/SuperPunch/HERO". Also parses the
+/// The heroes' super-punch configs: Resources "Configs/SuperPunch/HERO" with the rows the server
+/// last sent (ObscuredPrefs "HEROSuperPunchConfig") merged over it. Also parses the
 /// "STYLE_n", "STAGE_n" and "LEVEL_n" keys.
 /// </summary>
 public class SuperPunchManager
@@ -37,12 +37,13 @@ public class SuperPunchManager
     {
         foreach (string hero in System.Enum.GetNames(typeof(CharactersNameID)))
         {
+            JObject config = JObject.Parse(((TextAsset)Resources.Load("Configs/SuperPunch/" + hero)).text);
             string json = ObscuredPrefs.GetString(hero + "SuperPunchConfig");
-            if (string.IsNullOrEmpty(json))
+            if (!string.IsNullOrEmpty(json))
             {
-                json = ((TextAsset)Resources.Load("Configs/SuperPunch/" + hero)).text;
+                config.Merge(JObject.Parse(json));
             }
-            configs[hero] = JsonConvert.DeserializeObject<SuperPunchConfig>(json);
+            configs[hero] = config.ToObject<SuperPunchConfig>();
         }
     }
 

@@ -1,12 +1,12 @@
 using System.Collections.Generic;
-using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using FENLEDEX;
 
 /// <summary>
-/// The heroes' weapon configs: the copy the server last sent (ObscuredPrefs "HEROWeaponConfig"),
-/// otherwise Resources "Configs/Weapons/HERO".
+/// The heroes' weapon configs: Resources "Configs/Weapons/HERO" with the rows the server last sent
+/// (ObscuredPrefs "HEROWeaponConfig") merged over it, as WraperClass merges them on sync.
 /// </summary>
 public class WeaponManager
 {
@@ -29,12 +29,13 @@ public class WeaponManager
     {
         foreach (string hero in System.Enum.GetNames(typeof(CharactersNameID)))
         {
+            JObject config = JObject.Parse(((TextAsset)Resources.Load("Configs/Weapons/" + hero)).text);
             string json = ObscuredPrefs.GetString(hero + "WeaponConfig");
-            if (string.IsNullOrEmpty(json))
+            if (!string.IsNullOrEmpty(json))
             {
-                json = ((TextAsset)Resources.Load("Configs/Weapons/" + hero)).text;
+                config.Merge(JObject.Parse(json));
             }
-            configs[hero] = JsonConvert.DeserializeObject<WeaponConfig>(json);
+            configs[hero] = config.ToObject<WeaponConfig>();
         }
     }
 

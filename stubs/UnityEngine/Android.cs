@@ -1,4 +1,4 @@
-// Stand-in for Unity's Android bridge (AndroidJavaObject, AndroidJavaClass): calls are written to the console; java.util.Locale answers from the machine's culture (headless, for running the game's scripts here).
+// Stand-in for Unity's Android bridge (AndroidJavaObject, AndroidJavaClass): calls are written to the console; java.util.Locale answers from the machine's culture; the push plugin's token is made from the device id (headless, for running the game's scripts here).
 using System;
 using System.Globalization;
 using System.Linq;
@@ -31,6 +31,8 @@ public class AndroidJavaObject : IDisposable
         if (className == "java.util.Locale" && methodName == "getDefault" && typeof(T) == typeof(AndroidJavaObject))
             return (T)(object)new AndroidJavaObject(className);
         Record(methodName, args);
+        if (methodName == "GetPushToken" && typeof(T) == typeof(string))
+            return (T)(object)("push-" + SystemInfo.deviceUniqueIdentifier);
         return default(T);
     }
 

@@ -94,7 +94,11 @@ public class AudioSource : Behaviour
         Debug.Log("[sound] " + clip.name + (loop ? " (loop)" : ""));
     }
     public void Play(ulong delay) => Play();
-    public void Stop() => isPlaying = false;
+    public void Stop()
+    {
+        if (isPlaying && clip != null) Debug.Log("[sound] " + clip.name + " stopped");
+        isPlaying = false;
+    }
     public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
     public void PlayOneShot(AudioClip clip, float volumeScale)
     {

@@ -202,6 +202,7 @@ public static class Engine
                 : c is GUIText gt && gt.enabled && !string.IsNullOrWhiteSpace(gt.text) ? g.name + ": " + OneLine(gt.text)
                 : c is UI.Button b && b.enabled ? "[button] " + g.name + (b.interactable ? "" : " (disabled)") + Tint(g)
                 : c is UI.InputField f && f.enabled ? "[input] " + g.name + ": " + OneLine(f.text)
+                : c is UI.Slider sl && sl.enabled ? "[slider] " + g.name + ": " + sl.value.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture)
                 : null;
             if (line != null) sb.Append(line).Append('\n');
         }

@@ -41,11 +41,11 @@ public static class GUI
         color = Color.white;
     }
 
-    // A button is pressed when the host asked for its label (Engine.PressGui); it returns true once.
+    // A button is pressed when the host asked for its label as printed (Engine.PressGui); it returns true once.
     internal static bool Press(string text)
     {
         Engine.gui.Add("[gui button] " + Engine.OneLine(text) + (enabled ? "" : " (disabled)"));
-        if (!enabled || Engine.guiPress == null || Engine.guiPress != text) return false;
+        if (!enabled || Engine.guiPress == null || Engine.OneLine(Engine.guiPress) != Engine.OneLine(text)) return false;
         Engine.guiPress = null;
         Engine.guiPressed = true;
         return true;

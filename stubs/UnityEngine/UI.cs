@@ -81,6 +81,23 @@ public class GridLayoutGroup : MonoBehaviour
 {
     public Vector2 cellSize = new Vector2(100f, 100f);
     public Vector2 spacing = Vector2.zero;
+
+    // The layout pass: active children in rows of cells from the upper-left corner, as many a row as the width holds.
+    void LateUpdate()
+    {
+        float width = ((RectTransform)transform).sizeDelta.x;
+        int columns = Math.Max(1, (int)((width + spacing.x) / (cellSize.x + spacing.x)));
+        int i = 0;
+        foreach (Transform child in transform.children)
+        {
+            if (!child.gameObject.activeSelf || child is not RectTransform rt) continue;
+            rt.anchorMin = rt.anchorMax = new Vector2(0f, 1f);
+            rt.sizeDelta = cellSize;
+            rt.anchoredPosition = new Vector2(i % columns * (cellSize.x + spacing.x) + cellSize.x * rt.pivot.x,
+                -(i / columns * (cellSize.y + spacing.y) + cellSize.y * (1f - rt.pivot.y)));
+            i++;
+        }
+    }
 }
 
 [RequireComponent(typeof(RectTransform))]

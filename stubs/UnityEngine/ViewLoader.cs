@@ -295,6 +295,9 @@ internal static class ViewLoader
             s = s.Substring(0, colon);
         }
         int dot = s.LastIndexOf('.');
+        // "#Path.Method:argument": a method of that object itself (e.g. GameObject.SetActive).
+        if (s.StartsWith("#"))
+            return new PersistentCall { target = FindPath(root, s.Substring(1, dot - 1)), methodName = s.Substring(dot + 1), argument = arg };
         Type t = dot > 0 ? Engine.FindComponentType(s.Substring(0, dot)) : null;
         Component target = null;
         for (Transform tr = owner.transform; t != null && tr != null && target == null; tr = tr.m_Parent)

@@ -54,6 +54,7 @@ public class GameServer
         public Dictionary<string, JObject> accounts = new Dictionary<string, JObject>();
         public Dictionary<string, Profile> profiles = new Dictionary<string, Profile>();
         public Dictionary<string, string> usedCodes = new Dictionary<string, string>();
+        public Dictionary<string, JObject> devices = new Dictionary<string, JObject>();
         public List<string> orders = new List<string>();
     }
 
@@ -102,11 +103,14 @@ public class GameServer
         switch (code)
         {
             case 0x01:
-                // Login sends hex(SHA1(SHA1(password))) at 0x01; auth sends a device id, then maybe a language.
+                // Login sends hex(SHA1(SHA1(password))) at 0x01; auth sends a device id, and with a push
+                // token its language, platform and token, kept for pushes to that device.
                 string hash = request.GetString(1);
                 if (hash != null && hash.Length == 40 && hash.All(Uri.IsHexDigit))
                     return reply.AsInt(0, Login(session, request.GetString(0), hash) ? 0 : 1);
                 session.device = request.GetString(0) ?? "";
+                if (request.GetString(3) != null)
+                    state.devices[session.device] = new JObject { ["language"] = request.GetString(1), ["platform"] = request.GetString(2), ["pushToken"] = request.GetString(3) };
                 return reply.AsInt(0, 0);
             case 0x02:
                 session.account = null;
