@@ -387,7 +387,6 @@ public class LevelManager
 		
 		ControlFreakButtonsManager.ShowControlFreakButtons (false);
 		VictoryWindowScript.ShowMenu (BattleGuiScript.instance.canvas, currentLevelID, CountLevelScore() );
-		levelStartedAt = 0 ;
 	}
 	
 	private void onOpponentOutroPlayed ()

@@ -264,8 +264,8 @@ class SuperPunchBlock {
     }
 
     public void OnTimerFinish() {
-        isTimerActive = false;
-        UpdateTimer(0);
+      
+
     }
     public int GetUpgradeTime() {
         return upgradeTimeValue;

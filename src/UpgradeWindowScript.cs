@@ -336,7 +336,6 @@ public class UpgradeWindowScript : MonoBehaviour {
     /// </summary>
     public void OnTimerFinished(string key) {
         if (blocksHashes.ContainsKey(key)) {
-            blocksHashes[key].OnTimerFinish();
             UpdateWindow();
             UpdateBtnUpgrade();
         }

@@ -37,7 +37,7 @@ public class Issue4Tests
 
         string[] steps = Steps(PlayerProcess.Run(data, "wait 3; click PlayButton; wait 3; click Stage1; click Level_3; click BackButton"));
         Assert.Contains("characterName: Wu Jing\nlocationName: Stage 1\nlocationNum: 1/25\n", steps[4]);
-        Assert.Contains("[button] Level_1\nlevelName: Thug\nlevelNum: 1\nStarText: ★\nStarText: ★\nStarText: ★\n[button] Level_2\nlevelName: Street Fighter\nlevelNum: 2\n[button] Level_3 (GrayScale)\nlevelName: Thug\nlevelNum: 3\nLockText: Locked\n", steps[4]);
+        Assert.Contains("[button] Level_1\nlevelName: Thug\nlevelNum: 1\nStarText: ★\nStarText: ★\nStarText: ★\n[button] Level_2\nlevelName: Bouncer\nlevelNum: 2\n[button] Level_3 (GrayScale)\nlevelName: Thug\nlevelNum: 3\nLockText: Locked\n", steps[4]);
         Assert.Contains("[button] Level_25 (GrayScale)", steps[4]);
         Assert.Contains("=== GlobalMap ===", steps[5]);
         Assert.Contains("locationNum: 1/25", steps[5]);

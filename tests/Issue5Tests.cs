@@ -83,10 +83,11 @@ public class Issue5Tests
 
         string end = At(output, "wait 1");
         Assert.Contains("victoryText: Victory!", end);
-        Match result = Regex.Match(output, @"Battle Result \{.*userWinner=True, .*stars=(\d), kick,punch,superPunch=2,4,1, ");
+        Match result = Regex.Match(output, @"Battle Result \{.*userWinner=True, .*score=(\d+), stars=(\d), kick,punch,superPunch=2,4,1, ");
         Assert.True(result.Success, output);
-        Assert.Equal("3", result.Groups[1].Value);
+        Assert.Equal("3", result.Groups[2].Value);
         int score = Number(end, "scoreValueText");
+        Assert.Equal(score, int.Parse(result.Groups[1].Value));
 
         string restart = PlayerProcess.Run(data, "wait 3; click PlayButton; wait 3; click Stage1");
         Assert.Contains($"0x01: {score}, 0x02: 1}}", restart);
@@ -129,7 +130,7 @@ public class Issue5Tests
         Assert.Contains("Player2Name: Thug", knockedOut);
         Assert.Contains("Player2Life: 0", knockedOut);
         string next = At(output, "wait 3.5");
-        Assert.Contains("Player2Name: Street Fighter", next);
+        Assert.Contains("Player2Name: Bouncer", next);
         Assert.Contains("Player2Life: 170", next);
         Assert.Contains("victoryText: Victory!", At(output, "wait 1"));
     }
@@ -143,7 +144,7 @@ public class Issue5Tests
         Assert.Contains("Player2Life: 0", firstRound);
         Assert.DoesNotContain("victoryText", firstRound);
         string secondRound = At(output, "wait 2.5");
-        Assert.Contains("Player2Name: Street Fighter", secondRound);
+        Assert.Contains("Player2Name: Bouncer", secondRound);
         Assert.Contains("Player2Life: 170", secondRound);
         Assert.Contains("--- OnRoundBegins ---", secondRound);
         Assert.Contains("victoryText: Victory!", At(output, "wait 1"));
