@@ -6,7 +6,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 {
     [Serializable]
     [JsonConverter(typeof(ObscuredJsonConverter))]
-    public struct ObscuredBool : IEquatable<ObscuredBool>
+    public struct ObscuredBool
     {
         private int cryptoKey;
         private int hiddenValue;
@@ -21,10 +21,5 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 
         public static implicit operator ObscuredBool(bool value) { return new ObscuredBool(value); }
         public static implicit operator bool(ObscuredBool value) { return value.Value; }
-
-        public bool Equals(ObscuredBool other) { return Value == other.Value; }
-        public override bool Equals(object obj) { return obj is ObscuredBool o ? Equals(o) : obj is bool b && b == Value; }
-        public override int GetHashCode() { return Value.GetHashCode(); }
-        public override string ToString() { return Value.ToString(); }
     }
 }

@@ -6,7 +6,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 {
     [Serializable]
     [JsonConverter(typeof(ObscuredJsonConverter))]
-    public struct ObscuredFloat : IEquatable<ObscuredFloat>
+    public struct ObscuredFloat
     {
         private int cryptoKey;
         private int hiddenValue;
@@ -21,12 +21,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 
         public static implicit operator ObscuredFloat(float value) { return new ObscuredFloat(value); }
         public static implicit operator float(ObscuredFloat value) { return value.Value; }
-        public static ObscuredFloat operator ++(ObscuredFloat value) { return new ObscuredFloat(value.Value + 1); }
-        public static ObscuredFloat operator --(ObscuredFloat value) { return new ObscuredFloat(value.Value - 1); }
 
-        public bool Equals(ObscuredFloat other) { return Value.Equals(other.Value); }
-        public override bool Equals(object obj) { return obj is ObscuredFloat o ? Equals(o) : obj is float f && f.Equals(Value); }
-        public override int GetHashCode() { return Value.GetHashCode(); }
         public override string ToString() { return Value.ToString(); }
     }
 }

@@ -6,7 +6,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 {
     [Serializable]
     [JsonConverter(typeof(ObscuredJsonConverter))]
-    public struct ObscuredInt : IEquatable<ObscuredInt>
+    public struct ObscuredInt
     {
         private int cryptoKey;
         private int hiddenValue;
@@ -22,11 +22,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         public static implicit operator ObscuredInt(int value) { return new ObscuredInt(value); }
         public static implicit operator int(ObscuredInt value) { return value.Value; }
         public static ObscuredInt operator ++(ObscuredInt value) { return new ObscuredInt(value.Value + 1); }
-        public static ObscuredInt operator --(ObscuredInt value) { return new ObscuredInt(value.Value - 1); }
 
-        public bool Equals(ObscuredInt other) { return Value == other.Value; }
-        public override bool Equals(object obj) { return obj is ObscuredInt o ? Equals(o) : obj is int i && i == Value; }
-        public override int GetHashCode() { return Value.GetHashCode(); }
         public override string ToString() { return Value.ToString(); }
     }
 }

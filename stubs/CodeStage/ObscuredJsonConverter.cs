@@ -16,14 +16,13 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 
         public override bool CanConvert(Type objectType)
         {
-            return objectType == typeof(ObscuredInt) || objectType == typeof(ObscuredLong) || objectType == typeof(ObscuredFloat)
+            return objectType == typeof(ObscuredInt) || objectType == typeof(ObscuredFloat)
                 || objectType == typeof(ObscuredBool) || objectType == typeof(ObscuredString);
         }
 
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
         {
             if (value is ObscuredInt i) writer.WriteValue((int)i);
-            else if (value is ObscuredLong l) writer.WriteValue((long)l);
             else if (value is ObscuredFloat f) writer.WriteValue((float)f);
             else if (value is ObscuredBool b) writer.WriteValue((bool)b);
             else writer.WriteValue((string)(ObscuredString)value);
@@ -37,7 +36,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
             if (none) return Activator.CreateInstance(objectType);
             var c = System.Globalization.CultureInfo.InvariantCulture;
             if (objectType == typeof(ObscuredInt)) return (ObscuredInt)Convert.ToInt32(v, c);
-            if (objectType == typeof(ObscuredLong)) return (ObscuredLong)Convert.ToInt64(v, c);
             if (objectType == typeof(ObscuredFloat)) return (ObscuredFloat)Convert.ToSingle(v, c);
             return (ObscuredBool)Convert.ToBoolean(v, c);
         }

@@ -6,7 +6,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 {
     [Serializable]
     [JsonConverter(typeof(ObscuredJsonConverter))]
-    public struct ObscuredString : IEquatable<ObscuredString>
+    public struct ObscuredString
     {
         private int cryptoKey;
         private char[] hiddenValue;
@@ -39,9 +39,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         public static implicit operator ObscuredString(string value) { return new ObscuredString(value); }
         public static implicit operator string(ObscuredString value) { return value.Value; }
 
-        public bool Equals(ObscuredString other) { return Value == other.Value; }
-        public override bool Equals(object obj) { return obj is ObscuredString o ? Equals(o) : obj is string s && s == Value; }
-        public override int GetHashCode() { return Value == null ? 0 : Value.GetHashCode(); }
         public override string ToString() { return Value; }
     }
 }
