@@ -219,6 +219,5 @@ public class ControlsScript : MonoBehaviour
     private void SetLife(float life)
     {
         myInfo.currentLifePoints = Mathf.Max(0f, life);
-        UFE.FireLifePointsChange(myInfo.currentLifePoints, myInfo);
     }
 }

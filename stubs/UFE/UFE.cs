@@ -8,26 +8,16 @@ public class UFE : MonoBehaviour
 {
     private const float ROUND_BREAK = 2f;
 
-    public delegate void GameBeginsHandler(CharacterInfo player1, CharacterInfo player2, StageOptions stage);
     public delegate void GameEndsHandler(CharacterInfo winner, CharacterInfo loser);
     public delegate void IntHandler(int round);
     public delegate void HitHandler(HitBox strokeHitBox, MoveInfo move, CharacterInfo hitter);
     public delegate void MoveHandler(MoveInfo move, CharacterInfo player);
-    public delegate void TimerHandler(float time);
-    public delegate void InputHandler(InputReferences[] inputReferences, int player);
-    public delegate void AlertHandler(string alertMessage, CharacterInfo player);
-    public delegate void LifePointsChangeHandler(float newLifePoints, CharacterInfo player);
 
-    public static event GameBeginsHandler OnGameBegins;
     public static event GameEndsHandler OnGameEnds;
     public static event IntHandler OnRoundBegins;
     public static event GameEndsHandler OnRoundEnds;
     public static event HitHandler OnHit;
     public static event MoveHandler OnMove;
-    public static event TimerHandler OnTimer;
-    public static event InputHandler OnInput;
-    public static event AlertHandler OnNewAlert;
-    public static event LifePointsChangeHandler OnLifePointsChange;
 
     public static GlobalInfo config = new GlobalInfo();
     public static bool isCInputInstalled;
@@ -68,7 +58,6 @@ public class UFE : MonoBehaviour
         {
             timeLeft = Mathf.Max(0f, timeLeft - Time.deltaTime);
             timerRunning = timeLeft > 0;
-            Fire(ref OnTimer, h => h(timeLeft));
         }
     }
 
@@ -92,7 +81,6 @@ public class UFE : MonoBehaviour
         config.lockMovements = true;
         paused = false;
         round = 1;
-        Fire(ref OnGameBegins, h => h(player1.myInfo, player2.myInfo, config.selectedStage));
         BeginRound(true, true);
     }
 
@@ -172,7 +160,6 @@ public class UFE : MonoBehaviour
             timeLeft = config.roundOptions.timer;
         timerRunning = config.roundOptions.hasTimer && timeLeft > 0;
         roundActive = true;
-        Fire(ref OnNewAlert, h => h("Round " + round, null));
         Fire(ref OnRoundBegins, h => h(round));
     }
 
@@ -228,7 +215,6 @@ public class UFE : MonoBehaviour
 
     internal static void FireMove(MoveInfo move, CharacterInfo player) { Fire(ref OnMove, h => h(move, player)); }
     internal static void FireHit(HitBox hitBox, MoveInfo move, CharacterInfo hitter) { Fire(ref OnHit, h => h(hitBox, move, hitter)); }
-    internal static void FireLifePointsChange(float life, CharacterInfo player) { Fire(ref OnLifePointsChange, h => h(life, player)); }
 
     /// <summary>
     /// Handlers of destroyed scene objects are dropped first (a HUD script that left with its scene).
