@@ -28,13 +28,11 @@ public class InputEvents
 {
     public static readonly InputEvents Default = new InputEvents(0f, 0f, false);
 
-    public readonly float axis;
     public readonly float axisRaw;
     public readonly bool button;
 
     public InputEvents(float axis, float axisRaw, bool button)
     {
-        this.axis = axis;
         this.axisRaw = axisRaw;
         this.button = button;
     }
