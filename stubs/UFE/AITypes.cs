@@ -34,10 +34,7 @@ public class AIRulesGenerator
 public enum CharacterDistance
 {
     VeryClose,
-    Close,
-    Mid,
-    Far,
-    VeryFar
+    Close
 }
 
 [Serializable]
@@ -49,33 +46,21 @@ public class AIInstructionsSet
 
 public enum AIBehavior
 {
-    Aggressive,
-    Balanced,
-    Defensive
+    Balanced
 }
 
 public enum AIDesirability
 {
-    TheWorstOption,
-    VeryUndesirable,
-    Undesirable,
-    NotBad,
-    Desirable,
-    VeryDesirable,
-    TheBestOption
+    TheWorstOption
 }
 
 public enum AIAttackDesirabilityCalculation
 {
-    Average,
-    Max,
-    Min
+    Max
 }
 
 public enum AIBoolean
 {
-    TRUE,
-    FALSE
 }
 
 [Serializable]

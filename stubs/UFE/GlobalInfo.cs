@@ -48,8 +48,7 @@ public class InputOptions
 public enum InputManagerType
 {
     UnityInputManager,
-    cInput,
-    ControlFreak
+    cInput
 }
 
 [Serializable]
