@@ -12,7 +12,6 @@ public class XList
     public int Count { get { return Items.Count; } }
 
     public void AddTable(XTable value) { Items.Add(value); }
-    public void AddInt(int value) { Items.Add(value); }
     public void AddString(string value) { Items.Add(value); }
 
     public int GetInt(int index) { return Convert.ToInt32(Items[index], CultureInfo.InvariantCulture); }
