@@ -5,8 +5,7 @@ namespace MyWar.Helpers
     {
         public enum PurchasePlatformType
         {
-            GooglePlay,
-            AppStore
+            GooglePlay
         }
     }
 }
