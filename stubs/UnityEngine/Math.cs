@@ -28,8 +28,6 @@ public struct Vector2
 
     public static Vector2 zero => new Vector2(0f, 0f);
     public static Vector2 one => new Vector2(1f, 1f);
-    public float sqrMagnitude => x * x + y * y;
-    public Vector2 normalized { get { float m = (float)Math.Sqrt(sqrMagnitude); return m > 1E-05f ? this / m : zero; } }
 
     public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
     public static Vector2 Scale(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
@@ -37,14 +35,9 @@ public struct Vector2
     public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
     public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
     public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-    public static Vector2 operator *(float d, Vector2 a) => a * d;
     public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
-    public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 9.99999944E-11f;
-    public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
     public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0f);
     public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-
-    public override string ToString() => string.Format("({0:F1}, {1:F1})", x, y);
 }
 
 [JsonObject(MemberSerialization.Fields)]
@@ -95,7 +88,6 @@ public struct Vector3
 
     public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
     public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-    public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
     public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
     public static Vector3 operator *(float d, Vector3 a) => a * d;
     public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
@@ -127,8 +119,6 @@ public struct Quaternion
     }
 
     static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-    public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
-    public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
 
     public static Quaternion Inverse(Quaternion q)
     {
@@ -185,8 +175,6 @@ public struct Quaternion
         float n = (float)Math.Sqrt(Dot(q, q));
         return n > 0f ? new Quaternion(q.x / n, q.y / n, q.z / n, q.w / n) : identity;
     }
-
-    public override string ToString() => string.Format("({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
 }
 
 [JsonObject(MemberSerialization.Fields)]
@@ -203,12 +191,8 @@ public struct Color
     public static Color yellow => new Color(1f, 0.92156863f, 0.015686275f);
     public static Color clear => new Color(0f, 0f, 0f, 0f);
 
-    public static bool operator ==(Color x, Color y) => x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
-    public static bool operator !=(Color x, Color y) => !(x == y);
     public static implicit operator Color32(Color c) => new Color32(To255(c.r), To255(c.g), To255(c.b), To255(c.a));
     static byte To255(float f) => (byte)Math.Round(Mathf.Clamp01(f) * 255f);
-
-    public override string ToString() => string.Format("RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
 }
 
 public struct Color32
@@ -225,8 +209,4 @@ public struct Rect
 
     public Vector2 size => new Vector2(width, height);
     public void Set(float x, float y, float width, float height) => this = new Rect(x, y, width, height);
-
-    public static bool operator ==(Rect a, Rect b) => a.x == b.x && a.y == b.y && a.width == b.width && a.height == b.height;
-    public static bool operator !=(Rect a, Rect b) => !(a == b);
-    public override string ToString() => string.Format("(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
 }
