@@ -340,7 +340,7 @@ public static class Engine
             if (!mb.started && mb.onEnabled && !mb.destroyed)
             {
                 mb.started = true;
-                if (Send(mb, "Start") is IEnumerator routine) StartCoroutine(mb, routine, "Start");
+                if (Send(mb, "Start") is IEnumerator routine) StartCoroutine(mb, routine);
             }
     }
 
@@ -487,7 +487,7 @@ public static class Engine
             }
     }
 
-    internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string method)
+    internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
     {
         if (routine == null) return null;
         if (owner.go != null && !owner.go.live)
@@ -495,7 +495,7 @@ public static class Engine
             Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
             return null;
         }
-        Coroutine co = new Coroutine { owner = owner, method = method, root = routine };
+        Coroutine co = new Coroutine { owner = owner };
         co.stack.Push(routine);
         coroutines.Add(co);
         Advance(co);

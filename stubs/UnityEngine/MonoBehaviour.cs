@@ -9,23 +9,17 @@ public class MonoBehaviour : Behaviour
 {
     [NonSerialized] internal bool awoken, started, onEnabled;
 
-    public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine, null);
+    public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
     // Private methods count too, as in Unity.
     public Coroutine StartCoroutine(string methodName)
     {
         var m = Engine.FindMethod(GetType(), methodName, 0);
-        if (m != null) return Engine.StartCoroutine(this, Engine.Call(this, m) as IEnumerator, methodName);
+        if (m != null) return Engine.StartCoroutine(this, Engine.Call(this, m) as IEnumerator);
         Debug.LogError("Coroutine '" + methodName + "' couldn't be started: no such method on " + GetType().Name);
         return null;
     }
 
-    public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(c => ReferenceEquals(c.owner, this) && c.root == routine);
-    public void StopCoroutine(string methodName) => Engine.StopCoroutines(c => ReferenceEquals(c.owner, this) && c.method == methodName);
-    public void StopAllCoroutines() => Engine.StopCoroutines(c => ReferenceEquals(c.owner, this));
-
     public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time, 0f);
-    public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.AddInvoke(this, methodName, time, repeatRate);
-    public void CancelInvoke() => Engine.CancelInvokes(this, null);
     public void CancelInvoke(string methodName) => Engine.CancelInvokes(this, methodName);
 }
 
@@ -42,8 +36,6 @@ public sealed class WaitForEndOfFrame : YieldInstruction { }
 public sealed class Coroutine : YieldInstruction
 {
     internal MonoBehaviour owner;
-    internal string method;
-    internal IEnumerator root;
     internal Stack<IEnumerator> stack = new();
     internal object wait;
     internal float resumeAt;
