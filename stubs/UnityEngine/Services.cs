@@ -80,10 +80,8 @@ public static class PlayerPrefs
     }
 
     public static int GetInt(string key, int defaultValue = 0) => prefs.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-    public static float GetFloat(string key, float defaultValue = 0f) => prefs.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
     public static string GetString(string key, string defaultValue = "") => prefs.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
     public static void SetInt(string key, int value) => prefs[key] = value;
-    public static void SetFloat(string key, float value) => prefs[key] = value;
     public static void SetString(string key, string value) => prefs[key] = value ?? "";
     public static bool HasKey(string key) => prefs.ContainsKey(key);
     public static void DeleteKey(string key) => prefs.Remove(key);
@@ -96,7 +94,6 @@ public static class Debug
     public static void Log(object message) => Engine.Log(Text(message));
     public static void LogWarning(object message) => Engine.Log("[warning] " + Text(message));
     public static void LogError(object message) => Engine.Log("[error] " + Text(message));
-    public static void LogException(Exception exception) => Engine.LogException(exception);
     static string Text(object message) => message == null ? "Null" : message.ToString();
 }
 
