@@ -15,8 +15,6 @@ public class GUIStyle
 public class GUISkin : ScriptableObject
 {
     public GUIStyle label = new GUIStyle();
-    public GUIStyle button = new GUIStyle();
-    public GUIStyle box = new GUIStyle();
 }
 
 public sealed class GUILayoutOption
@@ -29,7 +27,6 @@ public static class GUI
 {
     static GUISkin skinInUse;
     public static bool enabled = true;
-    public static Color color = Color.white;
 
     // Setting null restores the default skin, as in Unity.
     public static GUISkin skin { get { return skinInUse ?? (skinInUse = ScriptableObject.CreateInstance<GUISkin>()); } set { skinInUse = value; } }
@@ -38,7 +35,6 @@ public static class GUI
     {
         skinInUse = null;
         enabled = true;
-        color = Color.white;
     }
 
     // A button is pressed when the host asked for its label as printed (Engine.PressGui); it returns true once.
@@ -55,9 +51,7 @@ public static class GUI
         if (!string.IsNullOrWhiteSpace(text)) Engine.gui.Add("[gui] " + Engine.OneLine(text));
     }
 
-    public static bool Button(Rect position, string text) => Press(text);
     public static bool Button(Rect position, GUIContent content) => Press(content.text);
-    public static void Label(Rect position, string text) => Show(text);
     public static void Label(Rect position, GUIContent content) => Show(content.text);
     public static void Box(Rect position, string text) => Show(text);
     public static void DrawTexture(Rect position, Texture image) { }
@@ -78,8 +72,6 @@ public static class GUILayout
     public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) => value;
     public static void BeginHorizontal(params GUILayoutOption[] options) { }
     public static void EndHorizontal() { }
-    public static void BeginVertical(params GUILayoutOption[] options) { }
-    public static void EndVertical() { }
     public static void FlexibleSpace() { }
     public static void Space(float pixels) { }
     public static GUILayoutOption Width(float width) => new GUILayoutOption(width);
