@@ -12,7 +12,6 @@ public class Object
     string m_Name;
 
     public virtual string name { get => m_Name ?? ""; set => m_Name = value; }
-    public int GetInstanceID() => instanceId;
 
     // A destroyed object compares equal to null and is false as a bool, as in Unity.
     internal static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
@@ -37,7 +36,6 @@ public class Object
     }
 
     public static T[] FindObjectsOfType<T>() where T : Object => Engine.FindObjects(typeof(T)).Cast<T>().ToArray();
-    public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
 }
 
 public class ScriptableObject : Object
@@ -58,11 +56,8 @@ public class Component : Object
     public Renderer renderer => GetComponent<Renderer>();
     public Light light => GetComponent<Light>();
     public ParticleSystem particleSystem => GetComponent<ParticleSystem>();
-    public Camera camera => GetComponent<Camera>();
-    public GUIText guiText => GetComponent<GUIText>();
 
     public T GetComponent<T>() where T : Component => go?.GetComponent<T>();
-    public Component GetComponent(Type type) => go?.GetComponent(type);
     public T GetComponentInChildren<T>() where T : Component => go?.GetComponentInChildren<T>();
     public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component => go?.GetComponentsInChildren<T>(includeInactive);
 }
