@@ -1,6 +1,5 @@
 // Stand-in for Unity's GameObject, Transform and RectTransform: the object tree (headless, for running the game's scripts here).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -100,7 +99,7 @@ public sealed class GameObject : Object
     public static GameObject FindWithTag(string tag) => Engine.LiveObjects().FirstOrDefault(g => g.activeInHierarchy && g.m_Tag == tag);
 }
 
-public class Transform : Component, IEnumerable
+public class Transform : Component
 {
     [NonSerialized] internal Transform m_Parent;
     [NonSerialized] internal List<Transform> children = new();
@@ -131,7 +130,6 @@ public class Transform : Component, IEnumerable
 
     public Transform parent { get => m_Parent; set => SetParent(value, true); }
     public Transform root => m_Parent == null ? this : m_Parent.root;
-    public int childCount => children.Count;
     public Transform GetChild(int index) => children[index];
 
     public void SetParent(Transform p) => SetParent(p, true);
@@ -173,8 +171,6 @@ public class Transform : Component, IEnumerable
         return t;
     }
     public Transform FindChild(string name) => Find(name);
-
-    public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 }
 
 public class RectTransform : Transform
