@@ -8,7 +8,6 @@ using System.Runtime.ExceptionServices;
 namespace UnityEngine.Events;
 
 public delegate void UnityAction();
-public delegate void UnityAction<T0>(T0 arg0);
 
 // A listener set in the inspector (a view's "onClick"): a method on a component, with an optional argument.
 [Serializable]
@@ -50,7 +49,6 @@ public class UnityEvent : UnityEventBase
     [NonSerialized] readonly List<UnityAction> calls = new();
 
     public void AddListener(UnityAction call) => calls.Add(call);
-    public void RemoveListener(UnityAction call) => calls.Remove(call);
     // Only listeners added from code go; the inspector's (persistent) ones stay, as in Unity.
     public void RemoveAllListeners() => calls.Clear();
 
