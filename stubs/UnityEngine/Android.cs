@@ -5,13 +5,12 @@ using System.Linq;
 
 namespace UnityEngine;
 
-public class AndroidJavaObject : IDisposable
+public class AndroidJavaObject
 {
     readonly string className;
 
     public AndroidJavaObject(string className, params object[] args) => this.className = className;
 
-    public void Call(string methodName, params object[] args) => Record(methodName, args);
     public T Call<T>(string methodName, params object[] args)
     {
         if (className == "java.util.Locale" && typeof(T) == typeof(string))
@@ -35,8 +34,6 @@ public class AndroidJavaObject : IDisposable
             return (T)(object)("push-" + SystemInfo.deviceUniqueIdentifier);
         return default(T);
     }
-
-    public void Dispose() { }
 
     void Record(string methodName, object[] args)
     {

@@ -179,7 +179,7 @@ public sealed class AssetBundle : Object
 }
 
 // There is no network here: every download ends on the next frame with the error "no network".
-public sealed class WWW : IDisposable
+public sealed class WWW
 {
     readonly int doneFrame;
     public readonly string url;
@@ -196,5 +196,4 @@ public sealed class WWW : IDisposable
     public bool isDone => Time.frameCount >= doneFrame;
     public string error => isDone ? "no network" : null;
     public AssetBundle assetBundle => null;
-    public void Dispose() { }
 }
