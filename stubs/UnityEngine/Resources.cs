@@ -161,7 +161,6 @@ public class Sprite : Object
 public class Material : Object
 {
     readonly Dictionary<string, Vector2> offsets = new();
-    public Texture mainTexture { get; set; }
 
     public void SetTextureOffset(string propertyName, Vector2 offset) => offsets[propertyName] = offset;
     public Vector2 GetTextureOffset(string propertyName) => offsets.TryGetValue(propertyName, out Vector2 v) ? v : Vector2.zero;
