@@ -3,9 +3,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine;
 
-public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-public enum TextAlignment { Left, Center, Right }
-public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
+public enum TextAnchor { UpperLeft = 0, UpperRight = 2, MiddleCenter = 4, LowerCenter = 7 }
+public enum TextAlignment { Center = 1 }
+public enum ScaleMode { ScaleAndCrop = 1 }
 
 public class Renderer : Component
 {

@@ -175,7 +175,7 @@ public class Transform : Component
 
 public class RectTransform : Transform
 {
-    public enum Axis { Horizontal = 0, Vertical = 1 }
+    public enum Axis { Horizontal = 0 }
 
     internal Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f), m_AnchorMax = new Vector2(0.5f, 0.5f);
     internal Vector2 m_SizeDelta = new Vector2(100f, 100f), m_AnchoredPosition, m_Pivot = new Vector2(0.5f, 0.5f);

@@ -9,7 +9,7 @@ using Newtonsoft.Json.Linq;
 
 namespace UnityEngine;
 
-public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+public enum RuntimePlatform { WindowsEditor = 7, IPhonePlayer = 8, Android = 11 }
 
 public enum SystemLanguage
 {
@@ -130,8 +130,7 @@ public static class Screen
 
 public enum KeyCode
 {
-    None = 0, Return = 13, Escape = 27, Space = 32,
-    UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Mouse0 = 323
+    Escape = 27, Mouse0 = 323
 }
 
 // Keys are pressed by the host (Engine.PressKey) for one frame; there is no pointer, so the mouse stays at the origin.
