@@ -45,7 +45,7 @@ public static class Engine
     internal static bool guiPressed;
     internal static readonly HashSet<KeyCode> keys = new();
 
-    class InvokeEntry { public MonoBehaviour owner; public string method; public float at, repeat; public bool cancelled; }
+    class InvokeEntry { public MonoBehaviour owner; public string method; public float at; public bool cancelled; }
 
     // Resets every piece of engine state, so one process may boot several times.
     public static void Boot(string firstScene, string dataFolder, int seed)
@@ -553,8 +553,8 @@ public static class Engine
 
     internal static void StopCoroutines(Predicate<Coroutine> which) => coroutines.FindAll(which).ForEach(c => c.done = true);
 
-    internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float repeat) =>
-        invokes.Add(new InvokeEntry { owner = owner, method = method, at = Time.time + delay, repeat = repeat });
+    internal static void AddInvoke(MonoBehaviour owner, string method, float delay) =>
+        invokes.Add(new InvokeEntry { owner = owner, method = method, at = Time.time + delay });
 
     internal static void CancelInvokes(MonoBehaviour owner, string method) =>
         invokes.FindAll(e => ReferenceEquals(e.owner, owner) && (method == null || e.method == method)).ForEach(e => e.cancelled = true);
@@ -564,8 +564,7 @@ public static class Engine
         foreach (InvokeEntry e in invokes.ToArray())
         {
             if (e.cancelled || Time.time < e.at - 1e-4f) continue;
-            if (e.repeat > 0f) e.at += e.repeat;
-            else e.cancelled = true;
+            e.cancelled = true;
             if (e.owner.destroyed) { e.cancelled = true; continue; }
             MethodInfo m = FindMethod(e.owner.GetType(), e.method, 0);
             if (m != null) Call(e.owner, m);

@@ -19,7 +19,7 @@ public class MonoBehaviour : Behaviour
         return null;
     }
 
-    public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time, 0f);
+    public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time);
     public void CancelInvoke(string methodName) => Engine.CancelInvokes(this, methodName);
 }
 
