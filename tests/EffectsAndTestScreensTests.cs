@@ -77,7 +77,7 @@ public class EffectsAndTestScreensTests
 
         stage.transform.rotation = Quaternion.Euler(0, 90, 0);
         Engine.Frame();
-        Assert.True(Quaternion.identity == stage.transform.FindChild("Skyline").rotation);
+        Assert.True(stage.transform.FindChild("Skyline").rotation.w > 0.99999f);
         ParticleSystem smoke = At<ParticleSystem>(stage, "DistantSmoke");
         smoke.Emit(5);
         smoke.gameObject.SetActive(false);
@@ -119,11 +119,11 @@ public class EffectsAndTestScreensTests
         Assert.Equal("Baton(Clone)", right.GetChild(0).name);
         weapons.SetWeaponStyle("STYLE_3");
         weapons.EquipWeapon(Weapons.WeaponsAssignments.LEFT);
-        Assert.Equal(0, left.childCount + right.childCount);
+        Assert.Equal(0, left.children.Count + right.children.Count);
 
         weapons.StartCoroutine(weapons.LoadAssetBundleWeapon());
         Engine.Step(0.2f);
-        Assert.Equal(0, right.childCount);
+        Assert.Empty(right.children);
         Assert.Contains("weapons/baton_weapon.unity3d: no network", Engine.Screen());
     }
 

@@ -6,11 +6,7 @@ using Newtonsoft.Json.Linq;
 using Xunit;
 using static PlayerProcess;
 
-/// <summary>
-/// The fight, from the lobby through map, selector and preview into the battle scene. Levels 2 to 4 of stage 1 open
-/// by winning levels 1 to 3 in order (once, in a data folder each test copies); the rule tests get their level_1_1
-/// from the game server's sync.
-/// </summary>
+/// <summary>The fight: plain, timed, survival, best-of and restricted levels, won and lost, and what a win saves.</summary>
 public class FightTests
 {
     private const string Lobby = "wait 3; click ComicsSkip; ";
@@ -26,6 +22,8 @@ public class FightTests
 
     private static int Number(string screen, string field) => int.Parse(Regex.Match(screen, field + @": (\d+)").Groups[1].Value);
 
+    // Levels 2 to 4 of stage 1 open by winning levels 1 to 3 in order (once, in a data folder each test copies); the
+    // rule tests get their level_1_1 from the game server's sync.
     private static readonly Lazy<string> levelsOneToThreeWon = new Lazy<string>(() =>
     {
         string data = NewDataFolder();
@@ -79,8 +77,9 @@ public class FightTests
         int score = Number(end, "scoreValueText");
         Assert.Equal(score, int.Parse(result.Groups[1].Value));
 
-        string[] restart = Screens(Run(data, "wait 3; click PlayButton; wait 3; click Stage1; click Level_3; click BackButton"));
-        Assert.Contains($"0x01: {score}, 0x02: 1}}", restart[0]);
+        string again = Run(data, "wait 3; click PlayButton; wait 3; click Stage1; click Level_3; click BackButton");
+        Assert.Contains($"0x01: {score}, 0x02: 1}}", again);
+        string[] restart = Screens(again);
         Assert.Contains("characterName: Wu Jing\nlocationName: Stage 1\nlocationNum: 1/25\n", restart[4]);
         Assert.Contains("[button] Level_1\nlevelName: Thug\nlevelNum: 1\nStarText: ★\nStarText: ★\nStarText: ★\n[button] Level_2\nlevelName: Bouncer\nlevelNum: 2\n[button] Level_3 (GrayScale)\nlevelName: Thug\nlevelNum: 3\nLockText: Locked\n", restart[4]);
         Assert.Contains("[button] Level_25 (GrayScale)", restart[4]);

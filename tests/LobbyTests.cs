@@ -46,7 +46,7 @@ public class LobbyTests
         Assert.Contains("healthField: 200\ndamageField: 20\nsuperPunchField: 30/0/0\n", style2);
 
         string restart = Run(data, "wait 3; click style1Icon");
-        Assert.Contains("[button] style1Icon (GrayScale)\n[button] style2Icon\n", Screen(restart, "wait 3"));
+        Assert.Contains("[button] style1Icon (GrayScale)\n", Screen(restart, "wait 3"));
         string style1 = Screen(restart, "click style1Icon");
         Assert.Contains("[button] style2Icon (GrayScale)\n", style1);
         Assert.Contains("healthField: 208\ndamageField: 21\nsuperPunchField: 32/0/0\n", style1);

@@ -1,31 +1,47 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Runs the Player (built beside the tests) as its own process with a command script, the way the game is started.
+/// Runs the Player (built beside the tests) as its own process with a command script, the way the game is started,
+/// and cuts what it printed into screens. The tests run in English whatever the machine's language, and delete the
+/// data folders they make.
 /// </summary>
 static class PlayerProcess
 {
+    static readonly string root = Path.Combine(Path.GetTempPath(), "player-tests-" + Environment.ProcessId);
+
+    [ModuleInitializer]
+    internal static void RunInEnglish()
+    {
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.CurrentCulture =
+            CultureInfo.CurrentUICulture = new CultureInfo("en-US");
+        AppDomain.CurrentDomain.ProcessExit += (sender, e) =>
+        {
+            if (Directory.Exists(root)) Directory.Delete(root, true);
+        };
+    }
+
     public static string NewDataFolder()
     {
-        string folder = Path.Combine(Path.GetTempPath(), "player-test-" + Guid.NewGuid().ToString("N"));
+        string folder = Path.Combine(root, Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(folder);
         return folder;
     }
 
-    /// <summary>
-    /// A copy of the game-server stand-in's data file with one settings flag changed, for a run through
-    /// FENNEC_SERVER_DATA.
-    /// </summary>
-    public static string ServerDataWithSetting(string dataFolder, string flag, bool value)
+    /// <summary>A copy of the game-server stand-in's data file, changed, for a run through FENNEC_SERVER_DATA.</summary>
+    public static string ServerData(string dataFolder, Action<JObject> change, string name = "server.json")
     {
-        var data = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "stubs", "Fennec", "server.json")));
-        data["settings"][flag] = value;
-        string path = Path.Combine(dataFolder, "server.json");
+        JObject data = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "stubs", "Fennec", "server.json")));
+        change(data);
+        string path = Path.Combine(dataFolder, name);
         File.WriteAllText(path, data.ToString());
         return path;
     }
@@ -40,6 +56,7 @@ static class PlayerProcess
             RedirectStandardError = true,
             UseShellExecute = false,
         };
+        start.Environment["LANG"] = start.Environment["LC_ALL"] = "en_US.UTF-8";
         if (serverData != null)
         {
             start.Environment["FENNEC_SERVER_DATA"] = serverData;
@@ -62,11 +79,14 @@ static class PlayerProcess
         }
     }
 
-    /// <summary>The text after the last "> command" line that starts with the given command.</summary>
-    public static string After(string output, string command)
+    /// <summary>The screens the Player printed: [0] at the start, [i] after the i-th command, each from its command line.</summary>
+    public static string[] Screens(string output) => output.Split("\n> ").Select(screen => screen + "\n").ToArray();
+
+    /// <summary>The screen printed after the nth (from 1; by default the last) run of this command line.</summary>
+    public static string Screen(string output, string command, int nth = 0)
     {
-        int at = output.LastIndexOf("> " + command, StringComparison.Ordinal);
-        Assert.True(at >= 0, "no output for " + command);
-        return output.Substring(at);
+        string[] found = Screens(output).Skip(1).Where(screen => screen.StartsWith(command + "\n", StringComparison.Ordinal)).ToArray();
+        Assert.True(found.Length >= Math.Max(nth, 1), "no output for " + command);
+        return found[nth == 0 ? found.Length - 1 : nth - 1];
     }
 }

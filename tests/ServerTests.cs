@@ -11,9 +11,7 @@ using UnityEngine;
 using Xunit;
 using static PlayerProcess;
 
-/// <summary>
-/// The game server: sync at start, redemption codes, no connection, and the public calls.
-/// </summary>
+/// <summary>The game server: sync at start, redemption codes, no connection, and the public calls.</summary>
 public class ServerTests
 {
     const string Lobby = "wait 3; click ComicsSkip; ";

@@ -24,6 +24,7 @@ public class BootedGame
     }
 }
 
+/// <summary>The shop and its purchases, energy spent by fights, recovered over time and bought for gold.</summary>
 public class ShopAndEnergyTests : IClassFixture<BootedGame>
 {
     const string ToFight = "wait 3; click ComicsSkip; click PlayButton; wait 2; click Stage1; click Level_1; click PlayButton; wait 5";

@@ -6,9 +6,7 @@ using Newtonsoft.Json.Linq;
 using Xunit;
 using static PlayerProcess;
 
-/// <summary>
-/// Upgrades on timers (the upgrade window, starting, skipping, finishing, restarts) and push reminders.
-/// </summary>
+/// <summary>Upgrades on timers (the upgrade window, starting, skipping, finishing, restarts) and push reminders.</summary>
 public class UpgradesAndRemindersTests
 {
     // The code SKILLS gives 10 SP1: enough for the first weapon star (5) and the first Basic level (5).
