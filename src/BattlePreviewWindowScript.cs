@@ -375,8 +375,8 @@ public class BattlePreviewWindowScript : MonoBehaviour {
 	/// <param name="maxValue">Max value.</param>
 	public void SetBarValue(Slider slider, Text sliderText, int sliderValue, int maxValue)
 	{
-		// The fill is the value's share of the max: 150 of 200 gives 0.75.
-		slider.value = (float) sliderValue/maxValue;
+		// The fill is the value's share of the max: 150 of 200 gives 0.75. A max of 0 gives 0.
+		slider.value = maxValue > 0 ? (float) sliderValue/maxValue : 0;
 		sliderText.text = sliderValue.ToString();
 	}
 

@@ -30,8 +30,8 @@ public class LevelManager
 	private int opponentIndex = 0;
 	public int KickCount = 0, PunchCount = 0, SuperPunchCount = 0;	
 	/// <summary>
-	/// -1 means not yet computed. CountLevelScore sets it once on its first call and keeps it from
-	/// then on.
+	/// -1 means not yet computed. LoadSelectedLevelInfo resets it for each level, and CountLevelScore
+	/// sets it on its first call for that level.
 	/// </summary>
 	private ObscuredFloat totalLeveTime = - 1;
 	private float levelStartedAt;
@@ -151,6 +151,7 @@ public class LevelManager
 			scoreArray.Add (SCORE_COUNT_FOR_ROUND);
 		}
 		maxScoreCount = rounesCount*SCORE_COUNT_FOR_ROUND;
+		totalLeveTime = -1;
 	}
 	
 	/// <summary>

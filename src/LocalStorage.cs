@@ -209,7 +209,7 @@ internal class LocalStorage : MonoBehaviour {
                 } else {
                     levelsOrg.Remove(lvl.Key);
                 }
-            } else {
+            } else if (lvl.Value != null) {
                 levelsOrg.Add(lvl.Key, lvl.Value);
             }
             
@@ -229,7 +229,7 @@ internal class LocalStorage : MonoBehaviour {
                 else {
                     this.levelCharacters.characters.Remove(newCharacter.Key);
                 }
-            } else {
+            } else if (newCharacter.Value != null) {
                 this.levelCharacters.characters.Add(newCharacter.Key, newCharacter.Value);
             }
         }

@@ -170,7 +170,8 @@ public class ManagerPushNotification : MonoBehaviour
     }
 
     /// <summary>
-    /// Stores "ID|seconds|blockType|fighter" in a new slot, where blockType is (int)BlockIconType.
+    /// Stores "ID|finish time in seconds|blockType|fighter" in a new slot, where blockType is
+    /// (int)BlockIconType and the finish time is i seconds from now.
     /// blockKey must contain "|", otherwise Substring throws.
     /// </summary>
     public static void UpgradeNotification(string blockKey, int i, BlockIconType blockType)
@@ -180,7 +181,7 @@ public class ManagerPushNotification : MonoBehaviour
 
         // CountOfPushes(1) increments first, so the first slot used is pushnotify1.
         string key = Instance.PushKey(Instance.CountOfPushes(1));
-        string value = ClearIndetefer(blockKey) + _delimeter + i + _delimeter + ((int)blockType) + _delimeter + blockKey.Substring(0, blockKey.IndexOf("|"));
+        string value = ClearIndetefer(blockKey) + _delimeter + Utilities.GetTimeShiftInSeconds(i) + _delimeter + ((int)blockType) + _delimeter + blockKey.Substring(0, blockKey.IndexOf("|"));
         PlayerPrefs.SetString(key,value );
         Debug.LogError(key + " - " + value);
         SetPush(value);
@@ -197,9 +198,9 @@ public class ManagerPushNotification : MonoBehaviour
         {
             // arr[3] is the fighter part of the block key, matched against CFighter.LocalizeKey.
             string messagePush = GetPushUpgradeMessage(arr[3], (BlockIconType)(Int32.Parse(arr[2])));
-            int time = Int32.Parse(arr[1]);
-            // Fires 10 seconds after the stored delay, so 60 gives 70 seconds from now. Each
-            // reschedule counts the delay again from that moment.
+            int time = (int)(Int64.Parse(arr[1]) - Utilities.GetCurrentTimeSeconds());
+            // Fires 10 seconds after the stored finish time, so a finish 60 seconds away gives 70
+            // seconds from now, and a reschedule keeps the same finish.
             PushNotificationANDROID.SendNotification(Int32.Parse(arr[0]), System.DateTime.Now + new TimeSpan(0, 0, time + 10), messagePush, false);
         }
     }

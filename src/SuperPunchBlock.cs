@@ -147,8 +147,8 @@ class SuperPunchBlock {
             upgradeTimeValue = time;
         }
 
+        SpType = (FENLEDEX.SkillPointType) currentData.spType;
         if (time <= 0) {
-            SpType = (FENLEDEX.SkillPointType) currentData.spType;
             SpValue = (int) currentData.spNeeded;
            
             SpValueField.text = SpValue.ToString();

@@ -440,6 +440,7 @@ public class UserDataManager
 
     public void FillEnergy()
     {
+        StopTimerWhenAllEnergyRecovered();
         LocalStorage.Instance.SaveEnergyRecoveryTime(-1);
         userData.energyCount = GameConfigManager.Instance.MaxEnergyCount;
         LocalStorage.Instance.SaveUserData();

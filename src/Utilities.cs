@@ -29,10 +29,10 @@ public class Utilities
 		}
 		
 		var minets = t1.Minute.ToString();
-		// Minutes are padded only when exactly zero, but seconds are padded for any single digit.
-		// With doubleZero and ":", 3725 seconds gives "1:2:05".
-		if (doubleZero && minets == "0" && doubleMinZero)
-			minets = "00";
+		// With doubleZero, minutes (if doubleMinZero) and seconds are padded to two digits.
+		// With doubleZero and ":", 3725 seconds gives "1:02:05".
+		if (doubleZero && minets.Length == 1 && doubleMinZero)
+			minets = "0" + minets;
 
 		var seconds2 = t1.Second.ToString();
 		if (doubleZero && seconds2.Length == 1)

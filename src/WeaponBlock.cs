@@ -101,10 +101,10 @@ class WeaponBlock : SuperPunchBlock {
             upgradeTimeValue = time;
         }
 
-        // Zero counts as not running, so the cost comes from the next step. While a timer runs,
-        // SpType keeps its earlier value, and the balance line below uses it.
+        // Zero counts as not running, so the cost comes from the next step. The balance line below
+        // reads the next step's SpType, also while a timer runs.
+        SpType = nextData.spType;
         if (time <= 0) {
-            SpType = nextData.spType;
             SpValue = (int)nextData.spNeeded;
             SpValueField.text = SpValue.ToString();
             SpImage.sprite = Resources.Load<Sprite>(SpType.ToString() + "_Icon");

@@ -51,7 +51,7 @@ public class EffectsAndTestScreensTests
         Assert.Contains("OnGUI | Connect\n", At("gui test push all"));
         Assert.Matches("Connected\n(.*\n)*OnGUI \\| Auth\n(.*\n)*OnGUI \\| TestRequest\n", At("wait 1"));
         Assert.Contains("LocalNotify.SetNotification(111102, 69000,", At("gui UpgradeNotification"));
-        Assert.Contains("[error] 111102|60|0|WU_JING", At("gui SHow"));
+        Assert.Matches("\\[error\\] 111102\\|\\d+\\|0\\|WU_JING", At("gui SHow"));
         Assert.Contains("LocalNotify.CancelNotification(111102)", At("gui CancelUpgradeNotification"));
         Assert.Matches("\\[gui\\] [a-z]{2}\n", At("gui Get Language"));
         Assert.Matches("\\[gui\\] [a-z]{3}\n", At("gui Get Language ISO3"));
@@ -214,7 +214,7 @@ public class EffectsAndTestScreensTests
     [Fact]
     public void UtilitiesFormatTimesAndShiftTheClock()
     {
-        Assert.Equal("1:2:05", Utilities.GetHoursMinutesSecondsInStr(3725, ":", false, true));
+        Assert.Equal("1:02:05", Utilities.GetHoursMinutesSecondsInStr(3725, ":", false, true));
         Assert.Equal("0:07", Utilities.GetHoursMinutesSecondsInStr(7, ":", false, true, false));
         Assert.Equal("1:00:00", Utilities.GetHoursMinutesSecondsInStr(90000, ":", false, true));
         Assert.InRange(Utilities.GetTimeShiftInSeconds(60) - System.DateTime.Now.Ticks / System.TimeSpan.TicksPerSecond, 59, 61);

@@ -88,6 +88,17 @@ public class FightTests
     }
 
     [Fact]
+    public void ALevelPlayedAfterAnotherIsScoredAgainstItsOwnTime()
+    {
+        // Level 1 has no time limit (scored against 99 s); level 2 has 60 s.
+        string output = Run(NewDataFolder(), Lobby + Level(1) + Punches(8) + "wait 1; scene MainMenu; wait 3; " + Level(2) + Punches(9) + "wait 1");
+
+        // 182 of 200 life gives 9100 and 2 of 60 seconds played 9666 (against 99 s it would be 9797).
+        Assert.Contains("Player1Life: 182\n", Screens(output).Last(screen => screen.Contains("Player1Life")));
+        Assert.Contains("victoryText: Victory!\nStar1Mark: ★\nStar2Mark: ★\nStar3Mark: ★\nscoreValueText: 18766\n", Screen(output, "wait 1", 2));
+    }
+
+    [Fact]
     public void PlainLevelIsLostWhenTheCpuKnocksThePlayerOut()
     {
         string output = Run(NewDataFolder(), Lobby + Level(1) + "wait 60");

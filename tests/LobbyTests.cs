@@ -198,8 +198,8 @@ public class LobbyTests
     {
         string output = Run(NewDataFolder(),
             Lobby + "; click PlayButton; wait 2; click Stage1; click Level_1; click PlayButton; wait 2; scene MainMenu; wait 30; pause");
-        Assert.Contains("TimerField: 4:30\n", Screen(output, "wait 30"));
+        Assert.Contains("TimerField: 04:30\n", Screen(output, "wait 30"));
         // Hardly any clock time passed in the run, so the timer goes back to the clock's count.
-        Assert.Matches("TimerField: (5:00|4:[45][0-9])\n", Screen(output, "pause"));
+        Assert.Matches("TimerField: (05:00|04:[45][0-9])\n", Screen(output, "pause"));
     }
 }

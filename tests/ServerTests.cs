@@ -194,10 +194,10 @@ public class ServerTests
         string data = Connect();
         List<string> got = new List<string>();
         Action balance = () => PlayerWS.GetBalance((premium, soft) => got.Add(premium + "/" + soft));
-        LoginWS.Login("demo", "wrong", r => { });
+        LoginWS.Login("demo", "wrong", r => got.Add("login " + r));
         Engine.Frame();
         balance();
-        LoginWS.Login("demo", "demo", r => { });
+        LoginWS.Login("demo", "demo", r => got.Add("login " + r));
         Engine.Frame();
         balance();
         PlayerWS.GetEnergy(e => got.Add("energy " + e));
@@ -206,9 +206,10 @@ public class ServerTests
         PlayerWS.GetCharacters(c => got.Add("characters " + c.Length));
         LoginWS.Logout();
         balance();
-        LoginWS.Registration("neo", "secret", "neo@example.com", "Neo", r => { });
+        LoginWS.Registration("neo", "secret", "neo@example.com", "Neo", r => got.Add("registered " + r));
+        LoginWS.Registration("neo", "other", "neo@example.com", "Neo", r => got.Add("registered " + r));
         Engine.Frame();
-        Assert.Equal(new[] { "0/0", "777/0", "energy 10", "changed 3", "energy 3", "characters 0", "0/0" }, got);
+        Assert.Equal(new[] { "login 1", "0/0", "login 0", "777/0", "energy 10", "changed 3", "energy 3", "characters 0", "0/0", "registered 0", "registered 1" }, got);
         string hash = Convert.ToHexString(SHA1.HashData(SHA1.HashData(Encoding.UTF8.GetBytes("secret")))).ToLowerInvariant();
         Assert.Equal(hash, (string)ServerState(data)["accounts"]["neo"]["password"]);
     }

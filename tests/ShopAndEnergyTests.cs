@@ -74,7 +74,7 @@ public class ShopAndEnergyTests : IClassFixture<BootedGame>
         string output = Run(NewDataFolder(), ToFight + "; wait 55; click BackButton; wait 2; wait 240");
         Assert.Contains("=== BattleScene ===", Screen(output, "wait 5"));
         Assert.DoesNotContain("EnergyField", Screen(output, "wait 5"));
-        Assert.Contains("=== GlobalMap ===\nEnergyField: 9/10\nTimerField: 4:00\n", Screen(output, "wait 2"));
+        Assert.Contains("=== GlobalMap ===\nEnergyField: 9/10\nTimerField: 04:00\n", Screen(output, "wait 2"));
         Assert.Contains("EnergyField: 10/10\n[button] BuyEnergyButton", Screen(output, "wait 240"));
     }
 
@@ -132,7 +132,7 @@ public class ShopAndEnergyTests : IClassFixture<BootedGame>
         string data = NewDataFolder();
         Run(data, ToFight + "; wait 55");
         string output = Run(data, "wait 3; click BuyEnergyButton; click BuyButton");
-        Assert.Contains("EnergyField: 9/10\nTimerField: 4:", Screen(output, "wait 3"));
+        Assert.Contains("EnergyField: 9/10\nTimerField: 04:", Screen(output, "wait 3"));
         Assert.Contains("BuyTitle: Buy energy\nGoods: Energy +1\n[button] BuyButton\nBuyPrice: 10\n", Screen(output, "click BuyEnergyButton"));
         string bought = Screen(output, "click BuyButton");
         Assert.Contains("EnergyField: 10/10\n[button] BuyEnergyButton\nCurrencyField: 40\n", bought);

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Newtonsoft.Json.Linq;
+using UnityEngine;
 using Xunit;
 using static PlayerProcess;
 
@@ -20,8 +21,8 @@ public class UpgradesAndRemindersTests
         string window = Screen(output, "click UpgradeButton");
         Assert.Contains("LevelText: Level 1\nDamage_1: 20\nDamage_2: 21\nHealth_1: 200\nHealth_2: 208\nTimerText: 00:00:37\nSpValue: 5\nSP-Field-Text: You have 10\n", window);
         Assert.Contains("SuperPunchType: Basic\nDamage_1: 30\nDamage_2: 38\nTimerText: 00:00:40\nSpValue: 5\nSP-Field-Text: You have 10\n[button]", window);
-        Assert.Contains("SuperPunchType: Medium\nDamage_1: 50\nDamage_2: 62\nTimerText: 00:1:00\nSpValue: 20\nSP-Field-Text: You have 5\nLockText: Locked\n", window);
-        Assert.Contains("SuperPunchType: Strong\nDamage_1: 80\nDamage_2: 100\nTimerText: 00:1:20\nSpValue: 30\nSP-Field-Text: You have 0\nLockText: Locked\n", window);
+        Assert.Contains("SuperPunchType: Medium\nDamage_1: 50\nDamage_2: 62\nTimerText: 00:01:00\nSpValue: 20\nSP-Field-Text: You have 5\nLockText: Locked\n", window);
+        Assert.Contains("SuperPunchType: Strong\nDamage_1: 80\nDamage_2: 100\nTimerText: 00:01:20\nSpValue: 30\nSP-Field-Text: You have 0\nLockText: Locked\n", window);
         Assert.Contains("CurrentSpPoints: 10\n[button] UpgradeBtn\nUpgradeBtnSpAmount: 5\nUpgradeBtnSpType: SP1\n", window);
         Assert.Contains("Health_2: 212\n", Screen(output, "click Style2Button"));
         Assert.DoesNotContain("UpgradeBtn", Screen(output, "click UpgradeBackButton"));
@@ -102,6 +103,19 @@ public class UpgradesAndRemindersTests
     }
 
     [Fact]
+    public void AReminderRescheduledLaterKeepsItsUpgradesFinishTime()
+    {
+        Engine.Boot("Init", NewDataFolder(), 1);
+        Engine.Step(3);
+        ManagerPushNotification.UpgradeNotification("WU_JING|Weapon|STYLE_1|LEVEL_1|STAGE_0|STAR_2", 60, BlockIconType.Weapon);
+        Thread.Sleep(2000);
+        Engine.Screen();
+        ManagerPushNotification.Instance.UpdateAllNotifications();
+        // 70 s from the start, less the two seconds gone (not 69000 again).
+        Assert.Matches("SetNotification\\(111102, 6[0-7]000, ", Engine.Screen());
+    }
+
+    [Fact]
     public void RemindersAreRescheduledEachStartAndInTheNewLanguageAndTheTokenReachesTheServer()
     {
         string data = NewDataFolder();
@@ -113,11 +127,25 @@ public class UpgradesAndRemindersTests
         string chinese = Screen(output, "click Lang_chi1");
         Assert.Contains("CancelNotification(1)", chinese);
         Assert.Contains("SetNotification(1, 86399000, \"FENLEDEX2\", \"你的鬥士在等你，快回來訓練吧！\"", chinese);
-        Assert.Contains("SetNotification(111100, 46000, \"FENLEDEX2\", \"吳京：武術升級完成！\"", chinese);
+        // The reminder keeps the upgrade's finish time: the seconds since the start are taken off.
+        Assert.Matches("SetNotification\\(111100, 4[56]000, \"FENLEDEX2\", \"吳京：武術升級完成！\"", chinese);
 
         JObject device = (JObject)((JProperty)JObject.Parse(File.ReadAllText(Path.Combine(data, "server-state.json")))["devices"].First).Value;
         Assert.Equal("Android", (string)device["platform"]);
         Assert.StartsWith("push-", (string)device["pushToken"]);
+    }
+
+    [Fact]
+    public void WindowReopenedWhileATierRunsCountsTheTiersSkillPoints()
+    {
+        string data = NewDataFolder();
+        string server = ServerData(data, d => d["codes"]["MANYSP"] = JObject.Parse("{'rewards':{'1':40,'2':45}}"));
+        string output = Run(data, "wait 3; click ComicsSkip; click RedemptionButton; type RedemptionInput MANYSP; click RedemptionCloseButton; wait 1; " +
+            "click PrizeOk; click PrizeOk; click UpgradeButton; click SuperPunch2Block/Icon; click UpgradeBtn; click UpgradeBackButton; click UpgradeButton", serverData: server);
+        // Medium takes 20 of the 45 SP2; the 40 SP1 are Basic's.
+        string window = Screen(output, "click UpgradeButton", 2);
+        Assert.Contains("SuperPunchType: Basic\nDamage_1: 30\nDamage_2: 38\nTimerText: 00:00:40\nSpValue: 5\nSP-Field-Text: You have 40\n", window);
+        Assert.Contains("SuperPunchType: Medium\nDamage_1: 50\nDamage_2: 62\nTimerText: 00:01:00\nSkipPriceValue: Skip for 1\nSP-Field-Text: You have 25\n", window);
     }
 
     [Fact]
@@ -135,7 +163,7 @@ public class UpgradesAndRemindersTests
         Assert.Contains("CurrencyField: 45\n", done);
         Assert.Contains("SkillTitle: Fight style upgraded!\nSkillLevel: Level 2\n", done);
         Assert.Contains("SkillTitle: Superstrike upgraded!\nSkillLevel: Level 1\nSkillCharacter: Wu Jing: Medium\nPrevDamage: 0\nCurrDamage: 50\n", done);
-        Assert.Contains("SuperPunchType: Medium\nDamage_1: 50\nDamage_2: 62\nTimerText: 00:1:00\nSpValue: 20\nSP-Field-Text: You have 0\n[button]", done);
+        Assert.Contains("SuperPunchType: Medium\nDamage_1: 50\nDamage_2: 62\nTimerText: 00:01:00\nSpValue: 20\nSP-Field-Text: You have 0\n[button]", done);
         Assert.Equal(2, done.Split("LockText: Locked").Length);
     }
 

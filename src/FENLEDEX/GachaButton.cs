@@ -143,7 +143,7 @@ namespace FENLEDEX
 			for(int i = 0; i < buttons.Count; i++)
 			{
 				GachaButton temp = buttons[i];
-				var randomIndex = Random.Range(0, buttons.Count);
+				var randomIndex = Random.Range(i, buttons.Count);
 				buttons[i] = buttons[randomIndex];
 				buttons[randomIndex] = temp;
 			}

@@ -130,6 +130,7 @@ namespace FENLEDEX
                         if (_gachaData.gachaList.IndexOf(gach) == i - 1)
                         {
                             gach.spType = (SkillPointType)(byte)((byte)currentSpType + 1);
+                            break;
                         }
                         else if (prize.type != GachaData.GachaType.gold)
                         {

@@ -14,7 +14,7 @@ namespace Assets.Fennec
             Client client = WraperClass.Instance.Client;
             client.SendRequest(new XShort(0x01), new XTable().AsString(0x00, login).AsString(0x01, HashPassword(password)), (c, r) =>
             {
-                callback(0);
+                callback(r.Data.GetInt(0x00));
             });
         }
 
@@ -32,7 +32,7 @@ namespace Assets.Fennec
             Client client = WraperClass.Instance.Client;
             client.SendRequest(new XShort(0x03), new XTable().AsString(0x00, login).AsString(0x01, HashPassword(password)).AsString(0x02, email).AsString(0x03, name), (r, c) =>
             {
-                callback(0);
+                callback(c.Data.GetInt(0x00));
             });
         }
 
