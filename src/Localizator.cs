@@ -95,10 +95,10 @@ public class Localizator : MonoBehaviour {
         string lang = GetCurrentLanguage();
         for (int i = 0; i < allStaticTexts.Length; i++)
         {
-            // Text components are matched by GameObject name. Those without a matching element
-            // keep their current text.
+            // Text components are matched by GameObject name. Those without a matching element,
+            // or whose element has no text for the language, keep their current text.
             XmlNode node = fieldsNode[allStaticTexts[i].name];
-            string value = (node == null) ? allStaticTexts[i].text : node.Attributes[lang].Value;
+            string value = (node == null || node.Attributes[lang] == null) ? allStaticTexts[i].text : node.Attributes[lang].Value;
 
             allStaticTexts[i].text = value;
         }

@@ -39,5 +39,6 @@ public class ScenesLightMapManager : MonoBehaviour {
 		{
 			Debug.LogError("LightMap Bundle Error" + www.error );
 		}	
+		www.Dispose();
 	}
 }

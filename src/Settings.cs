@@ -93,7 +93,8 @@ public class Settings : MonoBehaviour
     private void SetButtonStatus(Image _sender, bool _isActive)
     {
         _sender.material = _isActive ? null : grayscaleMat;
-        _sender.GetComponentInChildren<Image>().material = _sender.material;
+        foreach (Image icon in _sender.GetComponentsInChildren<Image>())
+            icon.material = _sender.material;
         Text txt = _sender.GetComponentInChildren<Text>();
         txt.text = Localizator.Translate(txt.name) + " " + (_isActive ? Localizator.Translate("SettingsConnected") : Localizator.Translate("SettingsDisconnected"));  
     }

@@ -111,6 +111,8 @@ public class SoundController : MonoBehaviour
 
   public static bool ContainsSound(string _soundName)
   {
+    if (sounds == null)
+        sounds = Resources.LoadAll<AudioClip>("Audio");
     for (int i = 0; i < sounds.Length; i++)
     {
       if (sounds[i].name == _soundName) return true;

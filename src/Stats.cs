@@ -36,8 +36,9 @@ public class Stats : MonoBehaviour
 
     this.fpsTimeleft -= deltaTime;
     // Instantaneous rates scaled by timeScale are averaged over the interval. For example, frames
-    // of 0.02 s and 0.04 s average 37.5 FPS.
-    this.fpsAccum += timeScale / deltaTime;
+    // of 0.02 s and 0.04 s average 37.5 FPS. A paused frame (delta 0) counts as 0 FPS.
+    if (deltaTime > 0)
+      this.fpsAccum += timeScale / deltaTime;
     ++this.fpsFrames;
 
     if (fpsTimeleft <= 0.0f)

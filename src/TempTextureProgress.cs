@@ -13,19 +13,25 @@ public class TempTextureProgress : MonoBehaviour {
 
     public float progress = 1f; //Life Progress
     private float lastProgress;
+    private Sprite lifeSprite;
 
     void Update(){
         // Rebuilds only when progress changes, because every rebuild allocates a new texture and
-        // sprite.
+        // sprite; the ones built before are destroyed.
         if(progress != lastProgress){
-            lifeProgress.sprite = CreateNewLifeSprite();
+            if (lifeSprite != null) {
+                Destroy(lifeSprite.texture);
+                Destroy(lifeSprite);
+            }
+            lifeProgress.sprite = lifeSprite = CreateNewLifeSprite();
             lastProgress = progress;
         }
     }
 
     Sprite CreateNewLifeSprite() {
-        // The width is truncated. A 200-pixel texture at progress 0.37 gives a 74-pixel copy.
-        var x = new Texture2D((int)(lifeTexture.width * progress),lifeTexture.height);
+        // The width is truncated, but kept at least 1 pixel, as Unity rejects a zero-width texture.
+        // A 200-pixel texture at progress 0.37 gives a 74-pixel copy.
+        var x = new Texture2D(Mathf.Max(1, (int)(lifeTexture.width * progress)),lifeTexture.height);
 
         for (var i = 0; i < x.height; i++){
             for (var j = 0; j < x.width; j++) {

@@ -44,6 +44,8 @@ public class TestAndroid : MonoBehaviour
             AndroidJavaClass cls_Locale = new AndroidJavaClass("java.util.Locale");
             AndroidJavaObject obj_Locale = cls_Locale.CallStatic<AndroidJavaObject>("getDefault");
             string currentLanguage = obj_Locale.Call<string>("getLanguage");
+            obj_Locale.Dispose();
+            cls_Locale.Dispose();
             return currentLanguage;
         }
         catch (System.Exception)
@@ -62,6 +64,8 @@ public class TestAndroid : MonoBehaviour
             AndroidJavaObject obj_Locale = cls_Locale.CallStatic<AndroidJavaObject>("getDefault");
             // getISO3Language returns the three-letter ISO 639 code.
             string currentLanguage = obj_Locale.Call<string>("getISO3Language");
+            obj_Locale.Dispose();
+            cls_Locale.Dispose();
             return currentLanguage;
         }
         catch (System.Exception)

@@ -63,7 +63,7 @@ public class TestScript : MonoBehaviour
         if (GUILayout.Button("Restore from client"))
         {
             RestoreFromClent();
-            res = true;
+            res = charData != null;
         }
         GUILayout.Space(100);
         if (res)

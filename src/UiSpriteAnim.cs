@@ -89,7 +89,8 @@ public class UiSpriteAnim : MonoBehaviour
 
 	private void OnGUI()
 	{
-		GUI.DrawTexture(rect, textures[i]);
+		if (textures.Length > 0)
+			GUI.DrawTexture(rect, textures[i]);
 	}
 
 }

@@ -138,13 +138,16 @@ public class Weapons : MonoBehaviour
                     }
                 }
 
-                // Hotspot placement happens only when both hands got a weapon.
-                if ((characterLeftWeapon != null) && (characterRightWeapon != null))
+                // Each hand that got a weapon has it placed on its hotspot.
+                if (characterLeftWeapon != null)
                 {
                     characterLeftWeapon.transform.SetParent(LeftWeaponHotspot.transform);
                     characterLeftWeapon.transform.localPosition = Vector3.zero;
                     characterLeftWeapon.transform.localRotation = Quaternion.identity;
                     characterLeftWeapon.transform.localScale = new Vector3(1f, 1f, 1f);
+                }
+                if (characterRightWeapon != null)
+                {
                     characterRightWeapon.transform.SetParent(RightWeaponHotspot.transform);
                     characterRightWeapon.transform.localPosition = Vector3.zero;
                     characterRightWeapon.transform.localRotation = Quaternion.identity;
@@ -173,13 +176,18 @@ public class Weapons : MonoBehaviour
         {
             AssetBundle weaponBundle = www.assetBundle;
             GameObject weapon = weaponBundle.Load("baton_weapon", typeof(GameObject)) as GameObject;
+            // The held right weapon is replaced, and the bundle unloaded so that it can be loaded again.
+            if (characterRightWeapon)
+                DestroyImmediate(characterRightWeapon);
             characterRightWeapon = Instantiate(weapon) as GameObject;
+            weaponBundle.Unload(false);
             characterRightWeapon.transform.parent = RightWeaponHotspot;
             characterRightWeapon.transform.localPosition = Vector3.zero;
             characterRightWeapon.transform.localRotation = Quaternion.identity;
             // This asset is scaled to twice its prefab size, unlike the style weapons.
             characterRightWeapon.transform.localScale = new Vector3(2f, 2f, 2f);
         }
+        www.Dispose();
     }
 
     /// <summary>

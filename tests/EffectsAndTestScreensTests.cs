@@ -163,6 +163,11 @@ public class EffectsAndTestScreensTests
         life.progress = 0.37f;
         Engine.Frame();
         Assert.Equal(23f, life.lifeProgress.sprite.rect.width);
+        Sprite bar = life.lifeProgress.sprite;
+        life.progress = 0f;
+        Engine.Frame();
+        Assert.True(bar == null);
+        Assert.Equal(1f, life.lifeProgress.sprite.rect.width);
 
         SpriteCutter cutter = At<SpriteCutter>(loading, "MaskProgress/ProgressBar");
         cutter.ResizeWidth(0.25f);

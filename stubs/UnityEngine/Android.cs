@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace UnityEngine;
 
-public class AndroidJavaObject
+public class AndroidJavaObject : IDisposable
 {
     readonly string className;
 
@@ -23,6 +23,8 @@ public class AndroidJavaObject
         Record(methodName, args);
         return default(T);
     }
+
+    public void Dispose() { }
 
     public void CallStatic(string methodName, params object[] args) => Record(methodName, args);
     public T CallStatic<T>(string methodName, params object[] args)

@@ -126,6 +126,7 @@ public class Texture2D : Texture
 
     public Texture2D(int width, int height)
     {
+        if (width <= 0 || height <= 0) throw new ArgumentException("Texture has out of range width / height");
         this.width = width;
         this.height = height;
         pixels = new Color[Math.Max(0, width * height)];
@@ -175,10 +176,11 @@ public class AnimationClip : Object { }
 public sealed class AssetBundle : Object
 {
     public Object Load(string name, Type type) => Resources.Load(name, type);
+    public void Unload(bool unloadAllLoadedObjects) { }
 }
 
 // There is no network here: every download ends on the next frame with the error "no network".
-public sealed class WWW
+public sealed class WWW : IDisposable
 {
     readonly int doneFrame;
     public readonly string url;
@@ -195,4 +197,5 @@ public sealed class WWW
     public bool isDone => Time.frameCount >= doneFrame;
     public string error => isDone ? "no network" : null;
     public AssetBundle assetBundle => null;
+    public void Dispose() { }
 }
