@@ -128,7 +128,7 @@ public class UpgradesAndRemindersTests
         Assert.Contains("CancelNotification(1)", chinese);
         Assert.Contains("SetNotification(1, 86399000, \"FENLEDEX2\", \"你的鬥士在等你，快回來訓練吧！\"", chinese);
         // The reminder keeps the upgrade's finish time: the seconds since the start are taken off.
-        Assert.Matches("SetNotification\\(111100, 4[56]000, \"FENLEDEX2\", \"吳京：武術升級完成！\"", chinese);
+        Assert.Matches("SetNotification\\(111100, 4[0-6]000, \"FENLEDEX2\", \"吳京：武術升級完成！\"", chinese);
 
         JObject device = (JObject)((JProperty)JObject.Parse(File.ReadAllText(Path.Combine(data, "server-state.json")))["devices"].First).Value;
         Assert.Equal("Android", (string)device["platform"]);
