@@ -45,14 +45,14 @@ internal class LocalStorage : MonoBehaviour {
             LocalStorage.wasStorageInitialized = true;
             UnityEngine.Object.DontDestroyOnLoad(this);
             ObscuredPrefs.SetNewCryptoKey("YOUR_PREFS_CRYPTO_KEY");
-            int dataVersion = ObscuredPrefs.GetInt("USER_DATA_VERSION");
-            if (dataVersion != 66)
+            int dataVersion = ObscuredPrefs.GetInt(USER_DATA_VERSION_KEY);
+            if (dataVersion != USER_DATA_VERSION_INDEX)
             {
                 LocalStorage.needSyncUserDataFromServer = false;
                 ObscuredPrefs.DeleteAll();
-                ObscuredPrefs.SetInt("USER_DATA_VERSION", 66);
+                ObscuredPrefs.SetInt(USER_DATA_VERSION_KEY, USER_DATA_VERSION_INDEX);
             }
-            dataVersion = ObscuredPrefs.GetInt("USER_DATA_VERSION");
+            dataVersion = ObscuredPrefs.GetInt(USER_DATA_VERSION_KEY);
             this.LoadGameConfig();
             this.LoadCharacters();
             this.LoadLocations();
@@ -96,8 +96,7 @@ internal class LocalStorage : MonoBehaviour {
     }
 
     void InitUser() {
-        UserData userData = null;
-        userData = Load<UserData>(USER_DATA_KEY);
+        UserData userData = Load<UserData>(USER_DATA_KEY);
         UserDataManager.Instance.SetUserData(userData);
         SaveUserData();
     }
@@ -111,16 +110,16 @@ internal class LocalStorage : MonoBehaviour {
         // We get hte character params from resources
         string charactersConfigData = ObscuredPrefs.GetString("LevelCharacters");
         if (string.IsNullOrEmpty(charactersConfigData)) {
-            TextAsset csv = (TextAsset)Resources.Load("CharactersData/Characters_1");
-            charactersConfigData = csv.text;
+            TextAsset charactersConfig = (TextAsset)Resources.Load("CharactersData/Characters_1");
+            charactersConfigData = charactersConfig.text;
         }
         levelCharacters = JsonConvert.DeserializeObject<LevelCharacters>(charactersConfigData);
     }
 
     void LoadGameConfig() {
         // Here we load the game config from resource configs
-        TextAsset csv = (TextAsset)Resources.Load("Configs/GameConfig");
-        GameConfigManager.InitManager(JsonConvert.DeserializeObject<GameConfig>(csv.text));
+        TextAsset gameConfig = (TextAsset)Resources.Load("Configs/GameConfig");
+        GameConfigManager.InitManager(JsonConvert.DeserializeObject<GameConfig>(gameConfig.text));
     }
 
     void LoadLocations() {
@@ -149,8 +148,8 @@ internal class LocalStorage : MonoBehaviour {
     }
 
     void LoadLocationModels() {
-        TextAsset csv = (TextAsset)Resources.Load("Configs/LevelsModels/Location1_models");
-        locationModels = JsonConvert.DeserializeObject<LocationsModels>(csv.text);
+        TextAsset modelsConfig = (TextAsset)Resources.Load("Configs/LevelsModels/Location1_models");
+        locationModels = JsonConvert.DeserializeObject<LocationsModels>(modelsConfig.text);
     }
 
     /// <summary>
@@ -167,9 +166,7 @@ internal class LocalStorage : MonoBehaviour {
         }
 
         // Deserialise from jSON
-        T obj = JsonConvert.DeserializeObject<T>(jSON);
-
-        return obj;
+        return JsonConvert.DeserializeObject<T>(jSON);
     }
 
     /// <summary>
@@ -192,8 +189,7 @@ internal class LocalStorage : MonoBehaviour {
     }
 
     public LevelData GetLevelById(string levelId) {
-        var result = locationsLevels.levels[levelId]; 
-        return result;
+        return locationsLevels.levels[levelId];
     }
 
     public LevelModel GetLevelModelById(string levelModelId) {
@@ -219,9 +215,7 @@ internal class LocalStorage : MonoBehaviour {
     }
 
     internal void UpdateCharaceters(LevelCharacters lc) {
-        var newCharacters = lc.characters;
-        var chars = newCharacters;
-        foreach (var newCharacter in chars) {
+        foreach (var newCharacter in lc.characters) {
             if (this.levelCharacters.characters.ContainsKey(newCharacter.Key)) {
                 if (newCharacter.Value != null) {
                     this.levelCharacters.characters[newCharacter.Key] = newCharacter.Value;
