@@ -119,7 +119,7 @@ public class BattlePreviewWindowScript : MonoBehaviour {
 	private void SetLevelData()
 	{
 		// Stars are counted only for a positive saved score; zero or below shows no stars.
-		int levelScore = (int) UserDataManager.Instance.GetMapData().stagesData["Stage_" + stageID].levelsData[levelIndex - 1].levelScore;
+		int levelScore = UserDataManager.Instance.GetMapData().stagesData["Stage_" + stageID].levelsData[levelIndex - 1].levelScore;
 		int starsCount = 0;
 		if(levelScore > 0)
 		{
@@ -221,7 +221,7 @@ public class BattlePreviewWindowScript : MonoBehaviour {
 		LevelData levelData =  LocalStorage.Instance.GetLevelById(LevelID());
 		opponent = LocalStorage.Instance.GetCharacterById(levelData.charactersIds[0]);
 		int player1Health = (int) userManager.GetCurrentCharacterMaxHealth();
-		int player1Damage = (int) userManager.GetCurrentCharacterTotalDamage();
+		int player1Damage = userManager.GetCurrentCharacterTotalDamage();
 		// Extra health is a percentage of the base, with each part truncated: maxLife 200 and
 		// extraHealth 25 give 200 + 50 = 250.
 		int player2Health = (int) opponent.maxLifeValue + (int)(opponent.maxLifeValue * opponent.extraHealth/100f);
@@ -260,11 +260,11 @@ public class BattlePreviewWindowScript : MonoBehaviour {
 		player1Style2Image.sprite = Resources.Load<Sprite>(chaTypeData.style2WeaponPic);
 		CharacterWeaponData style1Data = userManager.GetCharacterManager().GetWeaponData()["STYLE_1"];
 		CharacterWeaponData style2Data = userManager.GetCharacterManager().GetWeaponData()["STYLE_2"];
-		player1Style1Icon.UpdateIcon((int) style1Data.starsCount, chaTypeData.style1WeaponPic, (int) style1Data.levelIndex);
-		player1Style2Icon.UpdateIcon((int) style2Data.starsCount, chaTypeData.style2WeaponPic, (int) style2Data.levelIndex);
+		player1Style1Icon.UpdateIcon(style1Data.starsCount, chaTypeData.style1WeaponPic, style1Data.levelIndex);
+		player1Style2Icon.UpdateIcon(style2Data.starsCount, chaTypeData.style2WeaponPic, style2Data.levelIndex);
 		style1Data = opponent.weaponData["STYLE_1"];
 		// The opponent shows only its STYLE_1 icon, with no picture path.
-		player2Style1Icon.UpdateIcon((int) style1Data.starsCount, null, (int) style1Data.levelIndex);
+		player2Style1Icon.UpdateIcon(style1Data.starsCount, null, style1Data.levelIndex);
 		// SetStyleIconsData also saves the style, so every refresh writes it again.
 		int selectedStyle = SuperPunchManager.Instance.GetStyleIndexByKey(userManager.GetCharacterManager().SelectedStyle);
 		SetStyleIconsData(selectedStyle);
@@ -285,7 +285,7 @@ public class BattlePreviewWindowScript : MonoBehaviour {
 	private int[] GetPlayer2SuperPunchData(CharacterData opponent)
 	{
 		int selectedStyleKey = SuperPunchManager.Instance.GetStyleIndexByKey(opponent.selectedStyle);
-		int currentSPLevel = (int)opponent.superPunchData.styles[selectedStyleKey].currentLevel;
+		int currentSPLevel = opponent.superPunchData.styles[selectedStyleKey].currentLevel;
 		// Damage is truncated to an int before use as a float.
 		float totalDamage = (int)opponent.totalDamage;
 		float[] superPKoeffs = new float[]{SuperPunchManager.KOEF_1, SuperPunchManager.KOEF_2, SuperPunchManager.KOEF_3};
@@ -294,7 +294,7 @@ public class BattlePreviewWindowScript : MonoBehaviour {
 		// * coefficient): 41 with a coefficient of 0.5 gives 21.
 		for(int i = 0;i < currentSPLevel; i ++)
 		{
-			superPValues[i] =  (int) Mathf.Ceil(totalDamage * superPKoeffs[i]);;
+			superPValues[i] =  (int) Mathf.Ceil(totalDamage * superPKoeffs[i]);
 		}
 		return superPValues;
 		

@@ -259,7 +259,7 @@ public class LevelManager
 		data.Add("score", score.ToString());
 		data.Add("stars", GetWonStarsCount (currentLevelID, score).ToString());			
 		data.Add("kick,punch,superPunch", string.Format ("{0},{1},{2}", KickCount, PunchCount, SuperPunchCount));
-		data.Add("characterName", (string)UFE.GetPlayer1().characterName);			
+		data.Add("characterName", UFE.GetPlayer1().characterName);			
 		Flurry.Instance.LogEvent ("Battle Result", data);
 	}
 
@@ -556,7 +556,7 @@ public class LevelManager
 		int levelPlayedTime = (int)(Time.time - levelStartedAt);
 		float needLeft = totalLeveTime - levelPlayedTime;
 		float scoreB = (needLeft) / totalLeveTime*(int)levelsConfig.starsFormulaConstants[1]; 
-		int roundScore = (int)scoreA + (int)scoreB;
+		int roundScore = scoreA + (int)scoreB;
 		
 		// Before any round has begun, scoreRoundIndex is 0; the bad index is logged and the sum of
 		// the existing slots is still returned.

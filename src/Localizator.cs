@@ -91,7 +91,7 @@ public class Localizator : MonoBehaviour {
     
     public void TranslateStaticFields()
     {
-        Text[] allStaticTexts = GameObject.FindObjectsOfType<Text>() as Text[];
+        Text[] allStaticTexts = GameObject.FindObjectsOfType<Text>();
         string lang = GetCurrentLanguage();
         for (int i = 0; i < allStaticTexts.Length; i++)
         {

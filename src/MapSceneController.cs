@@ -65,8 +65,8 @@ public class MapSceneController : MonoBehaviour
 		for (int i = 0; i < STAGES_COUNT; i++)
 		{
 			// Both mapData.stagesData and globalMapConfig must contain every ID used here.
-			int currentStageWonLevels = (int)mapData.stagesData[stagesIDs[i]].winLevels;
-			int totalStageLevelsCount = (int)GameConfigManager.Instance.GetGameConfig().globalMapConfig[stagesIDs[i]].levelsCount;
+			int currentStageWonLevels = mapData.stagesData[stagesIDs[i]].winLevels;
+			int totalStageLevelsCount = GameConfigManager.Instance.GetGameConfig().globalMapConfig[stagesIDs[i]].levelsCount;
 			
 			icons[i].Init(i + 1, Localizator.Translate("Stage_" + (i + 1)), currentStageWonLevels, totalStageLevelsCount, UserDataManager.Instance.IsStageEnabled(stagesIDs[i]));
 		}

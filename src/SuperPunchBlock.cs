@@ -110,7 +110,7 @@ class SuperPunchBlock {
     public void Update(string characterId, string _selectedStyle, string stage, FENLEDEX.CharacterSuperPunchStageData data) {
         selectedStyleKey = _selectedStyle;
         currentStageKey = stage;
-        currentLevelKey = (string) data.levelId;
+        currentLevelKey = data.levelId;
         int index = SuperPunchManager.Instance.GetLevelIndexByKey(currentLevelKey);
 
         // Tiers always use STAR_0. This key has to match the one the timers are created with, or
@@ -142,14 +142,14 @@ class SuperPunchBlock {
         // Tiers take time and cost from the current level's data. WeaponBlock takes them from the
         // next step.
         if (time == -1) {
-            upgradeTimeValue = (int) currentData.upgradeTime;
+            upgradeTimeValue = currentData.upgradeTime;
         } else {
             upgradeTimeValue = time;
         }
 
         SpType = (FENLEDEX.SkillPointType) currentData.spType;
         if (time <= 0) {
-            SpValue = (int) currentData.spNeeded;
+            SpValue = currentData.spNeeded;
            
             SpValueField.text = SpValue.ToString();
             SpImage.sprite = Resources.Load<Sprite>(SpType.ToString() + "_Icon");

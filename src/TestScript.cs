@@ -24,9 +24,9 @@ public class CharacterDataTest : ISerializable
     /// </summary>
     public CharacterDataTest(SerializationInfo info, StreamingContext context)
     {
-        characterId = (ObscuredString) info.GetValue("characterId", typeof(string)).ToString();
-        maxLifeValue = (ObscuredFloat)(float)info.GetValue("maxLifeValue", typeof(float));
-        extraHealth = (ObscuredInt)(int)info.GetValue("extraHealth", typeof(int));
+        characterId = info.GetValue("characterId", typeof(string)).ToString();
+        maxLifeValue = (float)info.GetValue("maxLifeValue", typeof(float));
+        extraHealth = (int)info.GetValue("extraHealth", typeof(int));
     }
 
     /// <summary>
@@ -36,7 +36,7 @@ public class CharacterDataTest : ISerializable
     public void GetObjectData(SerializationInfo info, StreamingContext context)
     {
 
-        info.AddValue("characterId", (object) characterId.ToString());
+        info.AddValue("characterId", characterId.ToString());
         info.AddValue("maxLifeValue", (float) maxLifeValue);
         info.AddValue("extraHealth", (int) extraHealth);
     }
@@ -81,9 +81,9 @@ public class TestScript : MonoBehaviour
     {
         charData = new CharacterDataTest
         {
-            characterId = (ObscuredString) "qwerty1",
-            extraHealth = (ObscuredInt) 11,
-            maxLifeValue = (ObscuredFloat) 2232.4f
+            characterId = "qwerty1",
+            extraHealth = 11,
+            maxLifeValue = 2232.4f
         };
     }
 

@@ -38,7 +38,7 @@ public class TopGuiBarsManager : MonoBehaviour
         {
             // With no instance yet, the panel is built from the "Top-Bar-Canvas" resource and
             // registers itself in its own Start.
-            GameObject view = ((GameObject)GameObject.Instantiate(Resources.Load<GameObject>("Top-Bar-Canvas"))) as GameObject;
+            GameObject view = (GameObject)GameObject.Instantiate(Resources.Load<GameObject>("Top-Bar-Canvas"));
             view.GetComponent<RectTransform>().localScale = new Vector3(1f, 1f, 1f);
         }
         else

@@ -123,7 +123,7 @@ public class UpgradeWindowScript : MonoBehaviour {
         characterWeaponData = characterManager.GetWeaponData()[FENLEDEX.SuperPunchConfig.STYLE_ID + selectedStyleIndex];
         (blocks[0] as WeaponBlock).Update(characterWeaponData);
 
-        string characterId = (string) UserDataManager.Instance.GetCharacterInfo().characterId;
+        string characterId = UserDataManager.Instance.GetCharacterInfo().characterId;
         for (int i = 1; i <= 3; i++) {
             // Stage data is read at indexes 1..3.
             blocks[i].Update(characterId, FENLEDEX.SuperPunchConfig.STYLE_ID + selectedStyleIndex, FENLEDEX.SuperPunchConfig.STAGE_ID + i, selectedStyle.stages[i]);
@@ -296,7 +296,7 @@ public class UpgradeWindowScript : MonoBehaviour {
     }
 
     public string GetCharacterID() {
-        return (string) UserDataManager.Instance.GetCharacterInfo().characterId;
+        return UserDataManager.Instance.GetCharacterInfo().characterId;
     }
 
     public string GetSelectedStyleKey() {

@@ -503,7 +503,7 @@ public class UserDataManager
     /// </summary>
     public void AddSkillPoints(string type, int count)
     {
-        if (userData.skillPoints.ContainsKey(type.ToString()))
+        if (userData.skillPoints.ContainsKey(type))
         {
             userData.skillPoints[type].count += count;
         }
@@ -583,7 +583,7 @@ public class UserDataManager
                     0, // stage
                     character.weaponData[style].starsCount,
                     BlockIconType.Weapon,
-                    (int)upgradeTimeDuration,
+                    upgradeTimeDuration,
                    null);
                 if (timer != null)
                 {
@@ -626,7 +626,7 @@ public class UserDataManager
                        stageIndex,
                        0,
                        BlockIconType.SuperPunch,
-                        (int)upgradeTimeDuration,
+                        upgradeTimeDuration,
                        null);
                     if (timer != null)
                     {
@@ -693,7 +693,7 @@ public class UserDataManager
         Debug.Log("!!! score - "+score);
         // Only the best score is kept.
         if (levelData.levelScore < score)
-            levelData.levelScore = (ObscuredInt)score;
+            levelData.levelScore = score;
 
         // The pass flag, the win count and the unlock prefs are written only on the first win of a
         // level.

@@ -69,7 +69,7 @@ public class VictoryWindowScript : MonoBehaviour {
 	}
 
 	public void OnShareClick() {
-        string simulationName = Localizator.Translate((string)LevelManager.instance.GetOpponentCharacterManager().characterData.nameId);
+        string simulationName = Localizator.Translate(LevelManager.instance.GetOpponentCharacterManager().characterData.nameId);
         if (starsCount == 3) {
             FacebookController.Victory3Stars(simulationName, score);
         } else {

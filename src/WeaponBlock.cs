@@ -66,7 +66,7 @@ class WeaponBlock : SuperPunchBlock {
         // The key carries the star count, so each star step has its own timer key. The stage part
         // is always STAGE_0.
         blockKey = CreateKey(parentScript.GetCharacterID(), selectedStyleKey, currentLevelKey, "STAGE_0", "STAR_" + data.starsCount, BlockIconType.Weapon);
-        starsCount = (int) data.starsCount;
+        starsCount = data.starsCount;
         SetStarsCount(starsCount);
 
         levelField.text = Localizator.Translate(Localizator.LEVEL_CAMCASE) + " " + data.levelIndex;
@@ -77,8 +77,8 @@ class WeaponBlock : SuperPunchBlock {
 
         // Stars go 0..3, then roll over to the next level at 0 stars. Level 2 with 1 star gives
         // level 2, STAR_2; level 2 with 3 stars gives level 3, STAR_0.
-        int nextLevelIndex = (int)data.levelIndex;
-        int newStarsIndex = (int)data.starsCount + 1;
+        int nextLevelIndex = data.levelIndex;
+        int newStarsIndex = data.starsCount + 1;
         if (newStarsIndex > 3) {
             newStarsIndex = 0;
             nextLevelIndex++;
@@ -96,7 +96,7 @@ class WeaponBlock : SuperPunchBlock {
         // other value is the remaining time.
         int time = UpgradeWindowScript.GetTimerTime(blockKey);
         if (time == -1) {
-            upgradeTimeValue = (int) nextData.upgradeTime;
+            upgradeTimeValue = nextData.upgradeTime;
         } else {
             upgradeTimeValue = time;
         }
@@ -105,7 +105,7 @@ class WeaponBlock : SuperPunchBlock {
         // reads the next step's SpType, also while a timer runs.
         SpType = nextData.spType;
         if (time <= 0) {
-            SpValue = (int)nextData.spNeeded;
+            SpValue = nextData.spNeeded;
             SpValueField.text = SpValue.ToString();
             SpImage.sprite = Resources.Load<Sprite>(SpType.ToString() + "_Icon");
         } else {
@@ -122,7 +122,7 @@ class WeaponBlock : SuperPunchBlock {
 
         FENLEDEX.CharactersTypesData ctd = LocalStorage.Instance.charactersTypes[parentScript.GetCharacterID()];
         // Style index 1 uses the style1 picture; every other index uses style2.
-        string picName = (string)(parentScript.SelectedStyleIndex == 1 ? ctd.style1WeaponPic : ctd.style2WeaponPic);
+        string picName = parentScript.SelectedStyleIndex == 1 ? ctd.style1WeaponPic : ctd.style2WeaponPic;
         WeaponImage.sprite = Resources.Load<Sprite>(picName);
 
         CodeStage.AntiCheat.ObscuredTypes.ObscuredInt SPCount = UserDataManager.Instance.GetSkillPointValue(SpType.ToString());

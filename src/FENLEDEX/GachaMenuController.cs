@@ -63,7 +63,7 @@ namespace FENLEDEX
 
                 // The skill point type follows the stage: stage 1 gives the type with value 0,
                 // stage 2 the type with value 1, and so on.
-                currentSpType = (SkillPointType)(byte)(stageNum - 1);
+                currentSpType = (SkillPointType)(stageNum - 1);
 
                 UpdateTryNum();
             }
@@ -129,7 +129,7 @@ namespace FENLEDEX
                     {
                         if (_gachaData.gachaList.IndexOf(gach) == i - 1)
                         {
-                            gach.spType = (SkillPointType)(byte)((byte)currentSpType + 1);
+                            gach.spType = currentSpType + 1;
                             break;
                         }
                         else if (prize.type != GachaData.GachaType.gold)
@@ -219,7 +219,7 @@ namespace FENLEDEX
 
             if (isSP)
             {
-                var sp = (float)_gachaData.averageSP_per_Levels[levelNum - 1] / (float)_gachaData.totalBalansCoef * 100 * gacha.balansCoef * stageNum;
+                var sp = (float)_gachaData.averageSP_per_Levels[levelNum - 1] / _gachaData.totalBalansCoef * 100 * gacha.balansCoef * stageNum;
                 finalValue = Mathf.RoundToInt(sp);
             }
             else
