@@ -35,7 +35,7 @@ public static class PlayerWS
     public static void GetCharacters(Action<CharacterData[]> callback)
     {
         var client = WraperClass.Instance.Client;
-        client.SendRequest(new XShort(0x1E), new XTable(), (r, c) =>
+        client.SendRequest(new XShort(0x1E), new XTable(), (c, r) =>
         {
             callback(new CharacterData[0]);
         });

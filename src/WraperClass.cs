@@ -131,8 +131,8 @@ public class WraperClass
         }
         if(r.Data.GetMap(5).Count != 0)
         {
-            var weaponConfigServerInfo = r.Data.GetMap(5);
-            SettingsInfo settingsInfo = new SettingsInfo(weaponConfigServerInfo);
+            var settingsServerInfo = r.Data.GetMap(5);
+            SettingsInfo settingsInfo = new SettingsInfo(settingsServerInfo);
             LocalStorage.Instance.Save<SettingsInfo>(settingsInfo, "SettingsInfo");
             LocalStorage.Instance.settingsInfo = settingsInfo;
         }
@@ -152,13 +152,13 @@ public class WraperClass
         }
 
         if (r.Data.GetMap(7).Count != 0) {
-            var weaponConfigs = r.Data.GetMap(7);
+            var superPunchConfigs = r.Data.GetMap(7);
             string[] heroes = new string[] {"WU_JING", "TONY_JAA", "ZHANG_CI", "MAX_ZHANG" };
             foreach (var hero in heroes) {
-                if (weaponConfigs.Get(hero) == null) {
+                if (superPunchConfigs.Get(hero) == null) {
                     continue;
                 }
-                SuperPunchConfig newPunchConfig = new SuperPunchConfig(weaponConfigs.GetList(hero));
+                SuperPunchConfig newPunchConfig = new SuperPunchConfig(superPunchConfigs.GetList(hero));
                 SuperPunchConfig orgPunchConfig = SuperPunchManager.Instance.GetSuperPunchConfig(hero);
                 UpdateSuperPunchConfig(orgPunchConfig, newPunchConfig);
                 LocalStorage.Instance.Save<SuperPunchConfig>(newPunchConfig, hero + "SuperPunchConfig");
@@ -181,34 +181,34 @@ public class WraperClass
     }
 
     void UpdateWeaponConfig(WeaponConfig orgWC, WeaponConfig newWC) {
-        foreach (var opponentPair in newWC.weapon) {
-            foreach (var enemyPair in opponentPair.Value) {
-                foreach (var weaponPair in enemyPair.Value) {
-                    var weaponData = weaponPair.Value;
-                    if (!orgWC.weapon.ContainsKey(opponentPair.Key)) {
-	                    orgWC.weapon.Add(opponentPair.Key, new Dictionary<string, Dictionary<string, WeaponData>>());
+        foreach (var stylePair in newWC.weapon) {
+            foreach (var levelPair in stylePair.Value) {
+                foreach (var starPair in levelPair.Value) {
+                    var weaponData = starPair.Value;
+                    if (!orgWC.weapon.ContainsKey(stylePair.Key)) {
+	                    orgWC.weapon.Add(stylePair.Key, new Dictionary<string, Dictionary<string, WeaponData>>());
                     }
-                    if (!orgWC.weapon[opponentPair.Key].ContainsKey(enemyPair.Key)) {
-                        orgWC.weapon[opponentPair.Key].Add(enemyPair.Key, new Dictionary<string, WeaponData>());
+                    if (!orgWC.weapon[stylePair.Key].ContainsKey(levelPair.Key)) {
+                        orgWC.weapon[stylePair.Key].Add(levelPair.Key, new Dictionary<string, WeaponData>());
                     }
-	                orgWC.weapon[opponentPair.Key][enemyPair.Key][weaponPair.Key] = weaponData;
+	                orgWC.weapon[stylePair.Key][levelPair.Key][starPair.Key] = weaponData;
                 }
             }
         }
     }
 
-    void UpdateSuperPunchConfig(SuperPunchConfig orgWC, SuperPunchConfig newWC) {
-        foreach (var opponentPair in newWC.superPunchStyles) {
-            foreach (var enemyPair in opponentPair.Value) {
-                foreach (var weaponPair in enemyPair.Value) {
-                    var weaponData = weaponPair.Value;
-                    if (!orgWC.superPunchStyles.ContainsKey(opponentPair.Key)) {
-                        orgWC.superPunchStyles.Add(opponentPair.Key, new Dictionary<string, Dictionary<string, SuperPunchLevelData>>());
+    void UpdateSuperPunchConfig(SuperPunchConfig orgSPC, SuperPunchConfig newSPC) {
+        foreach (var stylePair in newSPC.superPunchStyles) {
+            foreach (var stagePair in stylePair.Value) {
+                foreach (var levelPair in stagePair.Value) {
+                    var levelData = levelPair.Value;
+                    if (!orgSPC.superPunchStyles.ContainsKey(stylePair.Key)) {
+                        orgSPC.superPunchStyles.Add(stylePair.Key, new Dictionary<string, Dictionary<string, SuperPunchLevelData>>());
                     }
-                    if (!orgWC.superPunchStyles[opponentPair.Key].ContainsKey(enemyPair.Key)) {
-                        orgWC.superPunchStyles[opponentPair.Key].Add(enemyPair.Key, new Dictionary<string, SuperPunchLevelData>());
+                    if (!orgSPC.superPunchStyles[stylePair.Key].ContainsKey(stagePair.Key)) {
+                        orgSPC.superPunchStyles[stylePair.Key].Add(stagePair.Key, new Dictionary<string, SuperPunchLevelData>());
                     }
-                    orgWC.superPunchStyles[opponentPair.Key][enemyPair.Key][weaponPair.Key] = weaponData;
+                    orgSPC.superPunchStyles[stylePair.Key][stagePair.Key][levelPair.Key] = levelData;
                 }
             }
         }

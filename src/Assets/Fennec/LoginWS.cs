@@ -21,7 +21,7 @@ namespace Assets.Fennec
         public static void Logout()
         {
             Client client = WraperClass.Instance.Client;
-            client.SendRequest(new XShort(0x02), new XTable(), (r, c) =>
+            client.SendRequest(new XShort(0x02), new XTable(), (c, r) =>
             {
 
             });
@@ -30,9 +30,9 @@ namespace Assets.Fennec
         public static void Registration(string login, string password, string email, string name, Action<int> callback)
         {
             Client client = WraperClass.Instance.Client;
-            client.SendRequest(new XShort(0x03), new XTable().AsString(0x00, login).AsString(0x01, HashPassword(password)).AsString(0x02, email).AsString(0x03, name), (r, c) =>
+            client.SendRequest(new XShort(0x03), new XTable().AsString(0x00, login).AsString(0x01, HashPassword(password)).AsString(0x02, email).AsString(0x03, name), (c, r) =>
             {
-                callback(c.Data.GetInt(0x00));
+                callback(r.Data.GetInt(0x00));
             });
         }
 
