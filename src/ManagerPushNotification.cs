@@ -171,17 +171,17 @@ public class ManagerPushNotification : MonoBehaviour
 
     /// <summary>
     /// Stores "ID|finish time in seconds|blockType|fighter" in a new slot, where blockType is
-    /// (int)BlockIconType and the finish time is i seconds from now.
+    /// (int)BlockIconType and the finish time is the given seconds from now.
     /// blockKey must contain "|", otherwise Substring throws.
     /// </summary>
-    public static void UpgradeNotification(string blockKey, int i, BlockIconType blockType)
+    public static void UpgradeNotification(string blockKey, int seconds, BlockIconType blockType)
     {
 
         Debug.LogError(blockKey);
 
         // CountOfPushes(1) increments first, so the first slot used is pushnotify1.
         string key = Instance.PushKey(Instance.CountOfPushes(1));
-        string value = ClearIndetefer(blockKey) + _delimeter + Utilities.GetTimeShiftInSeconds(i) + _delimeter + ((int)blockType) + _delimeter + blockKey.Substring(0, blockKey.IndexOf("|"));
+        string value = ClearIndetefer(blockKey) + _delimeter + Utilities.GetTimeShiftInSeconds(seconds) + _delimeter + ((int)blockType) + _delimeter + blockKey.Substring(0, blockKey.IndexOf(_delimeter));
         PlayerPrefs.SetString(key,value );
         Debug.LogError(key + " - " + value);
         SetPush(value);

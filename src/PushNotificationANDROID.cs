@@ -12,9 +12,9 @@ public class PushNotificationANDROID
     // http://developer.android.com/reference/android/app/Notification.html
 
     private static string fullClassName = ".LocalNotify";
-    private static string NotifyClassName = "SetNotification";
-    private static string NotifyRepeatClassName = "SetRepeatingNotification";
-    private static string CancelNotifyClassName = "CancelNotification";
+    private static string NotifyMethodName = "SetNotification";
+    private static string NotifyRepeatMethodName = "SetRepeatingNotification";
+    private static string CancelNotifyMethodName = "CancelNotification";
 
     public static void SendNotification(int id, DateTime dt, string body, bool isRepeat = false)
     {
@@ -39,7 +39,7 @@ public class PushNotificationANDROID
         if (jc != null)
         {
            
-            jc.CallStatic(CancelNotifyClassName, id);
+            jc.CallStatic(CancelNotifyMethodName, id);
             
         }
     }
@@ -53,7 +53,7 @@ public class PushNotificationANDROID
         {
             // The argument order must match the Java SetNotification signature. The message is
             // passed twice.
-            jc.CallStatic(NotifyClassName, id, delay, title, message, message, sound ? 1 : 0, vibrate ? 1 : 0, lights ? 1 : 0, IntColor(c));
+            jc.CallStatic(NotifyMethodName, id, delay, title, message, message, sound ? 1 : 0, vibrate ? 1 : 0, lights ? 1 : 0, IntColor(c));
         }
     }
 
@@ -66,7 +66,7 @@ public class PushNotificationANDROID
         {
             // The argument order must match the Java SetRepeatingNotification signature, with
             // timeout after the two message copies.
-            jc.CallStatic(NotifyRepeatClassName, id, delay, title, message, message, timeout, sound ? 1 : 0, vibrate ? 1 : 0, lights ? 1 : 0, IntColor(c));
+            jc.CallStatic(NotifyRepeatMethodName, id, delay, title, message, message, timeout, sound ? 1 : 0, vibrate ? 1 : 0, lights ? 1 : 0, IntColor(c));
         }
         
     }
