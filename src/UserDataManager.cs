@@ -258,8 +258,8 @@ public class UserDataManager
             LocalStorage.Instance.SaveEnergyRecoveryTime(-1);
         }
 
-        long t = LocalStorage.Instance.GetEnergyRecoveryTime();
-        long energyCostDiff = t - Utilities.GetCurrentTimeSeconds();
+        long recoveryTime = LocalStorage.Instance.GetEnergyRecoveryTime();
+        long energyCostDiff = recoveryTime - Utilities.GetCurrentTimeSeconds();
         if (energyCostDiff > 0)
         {
             int energyCostTime = GameConfigManager.Instance.GetRecoverTimeForEnergy();
@@ -597,8 +597,8 @@ public class UserDataManager
         // Super punch stages are checked from index 1 to 3. Index 0 is never examined here.
         for (int stageIndex = 1; stageIndex <= 3; stageIndex++)
         {
-            FENLEDEX.CharacterSuperPunchStageData superPanchStatgeData = character.superPunchData.styles[styleIndex].stages[stageIndex];
-            upgradeTime = superPanchStatgeData.upgradeTime;
+            FENLEDEX.CharacterSuperPunchStageData superPunchStageData = character.superPunchData.styles[styleIndex].stages[stageIndex];
+            upgradeTime = superPunchStageData.upgradeTime;
             if (upgradeTime != 0)
             {
                 long time = Utilities.GetCurrentTimeSeconds();
@@ -607,7 +607,7 @@ public class UserDataManager
                     UpgradeParams up = new UpgradeParams();
                     up.Create(character.characterId,
                        styleIndex,
-                       SuperPunchManager.Instance.GetLevelIndexByKey(superPanchStatgeData.levelId),
+                       SuperPunchManager.Instance.GetLevelIndexByKey(superPunchStageData.levelId),
                        stageIndex, // stage
                        0,
                        BlockIconType.SuperPunch,
@@ -622,7 +622,7 @@ public class UserDataManager
                     int upgradeTimeDuration = (int)(upgradeTime - Utilities.GetCurrentTimeSeconds());
                     UpgradeTimer timer = UpgradeWindowScript.CreateUpgradeTimer(character.characterId,
                        styleIndex,
-                       SuperPunchManager.Instance.GetLevelIndexByKey(superPanchStatgeData.levelId),
+                       SuperPunchManager.Instance.GetLevelIndexByKey(superPunchStageData.levelId),
                        stageIndex,
                        0,
                        BlockIconType.SuperPunch,
