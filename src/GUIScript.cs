@@ -93,13 +93,13 @@ public class GUIScript : UFEUpdate{
 
 		infoGO = new GameObject("Info");
 		infoGO.AddComponent("GUIText");
-		GUIText asd = infoGO.GetComponent<GUIText>() as GUIText;
+		GUIText infoText = infoGO.GetComponent<GUIText>();
 		// Placed from the top-centre in 1280x720 reference units. At 1920x1080 this gives (882,
 		// 1012.5). Screen.width / 2 is integer division.
-		asd.pixelOffset = new Vector2(Screen.width / 2 -  52 * (Screen.width / 1280f), Screen.height - 45* (Screen.height / 720f));
-		asd.alignment = TextAlignment.Center;
-		asd.text = "ESC - Menu";
-		asd.color = Color.white;
+		infoText.pixelOffset = new Vector2(Screen.width / 2 -  52 * (Screen.width / 1280f), Screen.height - 45* (Screen.height / 720f));
+		infoText.alignment = TextAlignment.Center;
+		infoText.text = "ESC - Menu";
+		infoText.color = Color.white;
 
 
 		isRunning = true;

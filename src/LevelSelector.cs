@@ -94,17 +94,17 @@ public class LevelSelector : MonoBehaviour
         Sprite icon = null;
 
         LevelData level = LocalStorage.Instance.GetLevelById("level_" + stageID + "_" + levelIndex);
-        string levelModel = LocalStorage.Instance.GetLevelModelById(level.levelModelId).mapIcon;
+        string mapIconName = LocalStorage.Instance.GetLevelModelById(level.levelModelId).mapIcon;
 
-        // Sprites are cached by model name, so a model shared by several levels loads once.
-        if (levelIcons.ContainsKey(levelModel))
+        // Sprites are cached by icon name, so an icon shared by several levels loads once.
+        if (levelIcons.ContainsKey(mapIconName))
         {
-            icon = levelIcons[levelModel];
+            icon = levelIcons[mapIconName];
         }
         else
         {
-            icon = Resources.Load<Sprite>("Levels/MapIcons/" + levelModel);
-            levelIcons.Add(levelModel, icon);
+            icon = Resources.Load<Sprite>("Levels/MapIcons/" + mapIconName);
+            levelIcons.Add(mapIconName, icon);
         }
 
         // The opponent name comes from the level's first character id.
@@ -124,9 +124,9 @@ public class LevelSelector : MonoBehaviour
     int GetWonStarsCountInLevel(int levelIndex)
     {
         // levelsData is 0-based while levelIndex is 1-based. A score of 0 shows no stars.
-        var winStars = mapData.stagesData["Stage_" + stageID].levelsData[levelIndex - 1].levelScore;
+        var levelScore = mapData.stagesData["Stage_" + stageID].levelsData[levelIndex - 1].levelScore;
 
-        return winStars > 0 ? LevelManager.instance.GetWonStarsCount("level_" + stageID + "_" + (levelIndex), winStars) : 0;
+        return levelScore > 0 ? LevelManager.instance.GetWonStarsCount("level_" + stageID + "_" + (levelIndex), levelScore) : 0;
     }
 
     public void OnBackButton()

@@ -43,9 +43,9 @@ public class LoseWindowScript : MonoBehaviour {
 		loseText.text = Localizator.Translate("DefeatWndRecoveryText").Replace("\\n", "\n");
 		backBtnText.text = Localizator.Translate("BackButton");
 		replyBtnText.text = string.Format(Localizator.Translate("DefeatWndRecoveryBtn"), PRICE_FOR_REVIVAL);
-		Canvas homeMade = GetComponent<Canvas>();
+		Canvas canvas = GetComponent<Canvas>();
 		if (GameObject.FindWithTag("UIcamera") != null)
-			homeMade.worldCamera = GameObject.FindWithTag("UIcamera").camera;
+			canvas.worldCamera = GameObject.FindWithTag("UIcamera").camera;
 		TopGuiBarsManager.ShowPanel();
 		// The battle GUI is hidden while this window is up; both the revive and replay paths turn
 		// it back on.

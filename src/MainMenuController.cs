@@ -137,14 +137,14 @@ public class MainMenuController : MonoBehaviour
 	/// </summary>
 	public void UpdateCharacterDataFields()
 	{
-		UserDataManager userData = UserDataManager.Instance;
-		CharacterInfo characterInfo = userData.GetCharacterInfo();
+		UserDataManager userDataManager = UserDataManager.Instance;
+		CharacterInfo characterInfo = userDataManager.GetCharacterInfo();
 
 		characterName.text = Localizator.Translate(characterInfo.characterName);
 
-		healthField.text = userData.GetCurrentCharacterMaxHealth().ToString();
-		damageField.text = userData.GetCurrentCharacterTotalDamage().ToString();
-		superPunchField.text = userData.GetCharacterManager().GetSuperPunchDamageStr();
+		healthField.text = userDataManager.GetCurrentCharacterMaxHealth().ToString();
+		damageField.text = userDataManager.GetCurrentCharacterTotalDamage().ToString();
+		superPunchField.text = userDataManager.GetCharacterManager().GetSuperPunchDamageStr();
 
 		CharactersTypesData charData = LocalStorage.Instance.charactersTypes[characterInfo.characterId];
 

@@ -144,8 +144,8 @@ public class MapSceneController : MonoBehaviour
 	{
 			mInstance.levelSelectorWindow = Instantiate(mInstance.levelSelectorPrefab) as LevelSelector;
 
-			StageData mapData = UserDataManager.Instance.UserData.mapData.stagesData["Stage_" + selectedStageParams.StageID];
-			selectedStageParams.LevelsWon = mapData.winLevels;
+			StageData stageData = UserDataManager.Instance.UserData.mapData.stagesData["Stage_" + selectedStageParams.StageID];
+			selectedStageParams.LevelsWon = stageData.winLevels;
 			
 
 			mInstance.levelSelectorWindow.Init(selectedStageParams.StageID, UserDataManager.Instance.GetCharacterInfo().characterId, selectedStageParams.LevelsWon, selectedStageParams.LevelsTotal, selectedStageParams.LocationName);

@@ -136,7 +136,7 @@ public class RedemptionPanelController : MonoBehaviour {
 		}
 
 		if(text == null) return;
-		ClosedContentPopUp popUp2 =  Instantiate(ContentPopUp) as ClosedContentPopUp;
-		popUp2.Init(3, "Warning", text);
+		ClosedContentPopUp warningPopUp =  Instantiate(ContentPopUp) as ClosedContentPopUp;
+		warningPopUp.Init(3, "Warning", text);
 	}
 }

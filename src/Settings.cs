@@ -171,8 +171,8 @@ public class Settings : MonoBehaviour
   {
       if (!LocalStorage.Instance.settingsInfo.Facebook)
       {
-          var go = (ClosedContentPopUp) Instantiate(closedContentPrefab);
-          go.Init(3, "Oops!", "This feature is temporarily disabled.");
+          var popUp = (ClosedContentPopUp) Instantiate(closedContentPrefab);
+          popUp.Init(3, "Oops!", "This feature is temporarily disabled.");
           return;
       }
       else

@@ -89,16 +89,16 @@ public class ShopScript : MonoBehaviour
 
             for (int j = 0; j < colCount; j++)
             {
-                GameObject pl = new GameObject();
+                GameObject plate = new GameObject();
                 // The shop needs at least rowCount * colCount items, or this index runs past the
                 // end of the array.
                 var currentData = shopItems[itemIndex];
-                pl.name = itemIndex+1 + "-" + currentData.Name;
-                RectTransform rectPlate = pl.AddComponent<RectTransform>();
-                pl.AddComponent<CanvasRenderer>();
-                Image im = pl.AddComponent<Image>();
+                plate.name = itemIndex+1 + "-" + currentData.Name;
+                RectTransform rectPlate = plate.AddComponent<RectTransform>();
+                plate.AddComponent<CanvasRenderer>();
+                Image im = plate.AddComponent<Image>();
                 im.sprite = ShopSpriteList[0];
-                Button bt = pl.AddComponent<Button>();
+                Button bt = plate.AddComponent<Button>();
                 bt.targetGraphic = im;
                 // currentData is declared inside the loop body, so each button's lambda keeps its
                 // own item.
@@ -124,12 +124,12 @@ public class ShopScript : MonoBehaviour
                 rectPlate.offsetMax = new Vector2(0, 0);
 
                 GameObject tapeGo = new GameObject();
-                tapeGo.name = pl.name + "-Plask";
+                tapeGo.name = plate.name + "-Plask";
                 RectTransform tapeRect = tapeGo.AddComponent<RectTransform>();
                 tapeGo.AddComponent<CanvasRenderer>();
                 tapeGo.AddComponent<Image>();
                 tapeGo.GetComponent<Image>().sprite = ShopSpriteList[1];
-                tapeRect.SetParent(pl.transform);
+                tapeRect.SetParent(plate.transform);
                 tapeRect.sizeDelta = new Vector2(0, 30);
                 tapeRect.localScale = new Vector3(1, 1, 1);
                 tapeRect.pivot = new Vector2(0.5f, 0.5f);
@@ -139,13 +139,13 @@ public class ShopScript : MonoBehaviour
                 // The tape reaches 30 units above the top edge of the plate.
                 tapeRect.offsetMax = new Vector2(0, 30);
 
-                GameObject someText = new GameObject();
+                GameObject title = new GameObject();
 
-                someText.name = pl.name + "-Title";
-                RectTransform rect = someText.AddComponent<RectTransform>();
-                someText.AddComponent<CanvasRenderer>();
-                UnityEngine.UI.Text txt = someText.AddComponent<UnityEngine.UI.Text>();
-                var textOutline = someText.AddComponent<UnityEngine.UI.Outline>();
+                title.name = plate.name + "-Title";
+                RectTransform rect = title.AddComponent<RectTransform>();
+                title.AddComponent<CanvasRenderer>();
+                UnityEngine.UI.Text txt = title.AddComponent<UnityEngine.UI.Text>();
+                var textOutline = title.AddComponent<UnityEngine.UI.Outline>();
                 // Localization keys use hyphens where the item names have spaces.
                 txt.text = Localizator.Translate(currentData.Name.Replace(" ", "-"));
                 txt.font = FontGUI;
@@ -160,15 +160,15 @@ public class ShopScript : MonoBehaviour
                 rect.offsetMin = new Vector2(0, 0);
                 rect.offsetMax = new Vector2(0, 0);
 
-                GameObject someText2 = new GameObject();
-                someText2.name = pl.name + "-GoodCount";
-                someText2.AddComponent<RectTransform>();
-                someText2.AddComponent<UnityEngine.UI.Text>();
-                someText2.AddComponent<UnityEngine.UI.Shadow>();
+                GameObject goodCount = new GameObject();
+                goodCount.name = plate.name + "-GoodCount";
+                goodCount.AddComponent<RectTransform>();
+                goodCount.AddComponent<UnityEngine.UI.Text>();
+                goodCount.AddComponent<UnityEngine.UI.Shadow>();
 
-                RectTransform rectGold = someText2.GetComponent<RectTransform>();
-                UnityEngine.UI.Text txt2 = someText2.GetComponent<UnityEngine.UI.Text>();
-                UnityEngine.UI.Shadow textShadow2 = someText2.GetComponent<UnityEngine.UI.Shadow>();
+                RectTransform rectGold = goodCount.GetComponent<RectTransform>();
+                UnityEngine.UI.Text goodCountText = goodCount.GetComponent<UnityEngine.UI.Text>();
+                UnityEngine.UI.Shadow goodCountShadow = goodCount.GetComponent<UnityEngine.UI.Shadow>();
 
                 rectGold.SetParent(tapeGo.transform);
                 rectGold.sizeDelta = new Vector2(0, 0);
@@ -177,30 +177,30 @@ public class ShopScript : MonoBehaviour
                 rectGold.anchorMax = new Vector2(1, 0.70f);
                 rectGold.offsetMin = new Vector2(0, 0);
                 rectGold.offsetMax = new Vector2(0, 0);
-                txt2.text = currentData.Sum.ToString();
-                txt2.font = FontGUI;
-                txt2.resizeTextForBestFit = true;
-                txt2.resizeTextMaxSize = 28;
-                txt2.alignment = TextAnchor.LowerCenter;
-                txt2.color = SecondPriceTextColor;
-                textShadow2.effectColor = Color.black;
-                textShadow2.effectDistance = new Vector2(2, -2);
+                goodCountText.text = currentData.Sum.ToString();
+                goodCountText.font = FontGUI;
+                goodCountText.resizeTextForBestFit = true;
+                goodCountText.resizeTextMaxSize = 28;
+                goodCountText.alignment = TextAnchor.LowerCenter;
+                goodCountText.color = SecondPriceTextColor;
+                goodCountShadow.effectColor = Color.black;
+                goodCountShadow.effectDistance = new Vector2(2, -2);
 
-                GameObject go = new GameObject("Currency-Icon");
-                go.AddComponent<RectTransform>();
-                go.AddComponent<CanvasRenderer>();
-                go.AddComponent<Image>();
-                RectTransform rectGoldIcon = go.GetComponent<RectTransform>();
-                CanvasRenderer goldIconMesh = go.GetComponent<CanvasRenderer>();
-                Image goldIconImage = go.GetComponent<Image>();
+                GameObject currencyIcon = new GameObject("Currency-Icon");
+                currencyIcon.AddComponent<RectTransform>();
+                currencyIcon.AddComponent<CanvasRenderer>();
+                currencyIcon.AddComponent<Image>();
+                RectTransform rectGoldIcon = currencyIcon.GetComponent<RectTransform>();
+                CanvasRenderer goldIconMesh = currencyIcon.GetComponent<CanvasRenderer>();
+                Image goldIconImage = currencyIcon.GetComponent<Image>();
 
                 // preferredWidth is read here, after the text and font are set.
-                var textSize = txt2.preferredWidth;
+                var textSize = goodCountText.preferredWidth;
                 // The icon is centred 8 units plus half the text width left of centre, so it sits
                 // just beside the centred amount. For example, text 40 wide puts the icon at -28.
                 var xOffset = 8 + textSize * 0.5f;
 
-                rectGoldIcon.SetParent(someText2.transform);
+                rectGoldIcon.SetParent(goodCount.transform);
                 rectGoldIcon.localScale = new Vector3(1, 1, 1);
                 rectGoldIcon.anchorMin = new Vector2(0.5f, 0.5f);
                 rectGoldIcon.anchorMax = new Vector2(0.5f, 0.5f);
@@ -216,12 +216,12 @@ public class ShopScript : MonoBehaviour
 
 
                 GameObject icon = new GameObject();
-                icon.name = pl.name + "-Icon";
+                icon.name = plate.name + "-Icon";
                 RectTransform rectIcon = icon.AddComponent<RectTransform>();
                 icon.AddComponent<CanvasRenderer>();
                 Image imageIcon = icon.AddComponent<Image>();
 
-                rectIcon.SetParent(pl.transform);
+                rectIcon.SetParent(plate.transform);
                 rectIcon.sizeDelta = new Vector2(0, 0);
                 rectIcon.localScale = new Vector3(1, 1, 1);
                 rectIcon.anchorMin = new Vector2(0.2f, 0.25f);
@@ -234,14 +234,14 @@ public class ShopScript : MonoBehaviour
                 imageIcon.sprite = ShopIconsList[itemIndex];
                 
                 GameObject price = new GameObject();
-                price.name = pl.name + "-Price";
+                price.name = plate.name + "-Price";
                 RectTransform rectPrice = price.AddComponent<RectTransform>();
                 price.AddComponent<CanvasRenderer>();
                 Image imagePrice = price.AddComponent<Image>();
                 // A half-transparent black strip behind the price text.
                 imagePrice.color = new Color(0, 0, 0, 0.5f);
 
-                rectPrice.SetParent(pl.transform);
+                rectPrice.SetParent(plate.transform);
                 rectPrice.sizeDelta = new Vector2(0, 0);
                 rectPrice.localScale = new Vector3(1, 1, 1);
                 rectPrice.anchorMin = new Vector2(0.1f, 0.05f);
@@ -249,11 +249,11 @@ public class ShopScript : MonoBehaviour
                 rectPrice.offsetMin = new Vector2(0, 0);
                 rectPrice.offsetMax = new Vector2(0, 0);
 
-                GameObject gamePrice = new GameObject();
-                gamePrice.name = pl.name + "-PriceText";
-                RectTransform rectPriceText = gamePrice.AddComponent<RectTransform>();
-                gamePrice.AddComponent<CanvasRenderer>();
-                UnityEngine.UI.Text txtPrice = gamePrice.AddComponent<UnityEngine.UI.Text>();
+                GameObject priceText = new GameObject();
+                priceText.name = plate.name + "-PriceText";
+                RectTransform rectPriceText = priceText.AddComponent<RectTransform>();
+                priceText.AddComponent<CanvasRenderer>();
+                UnityEngine.UI.Text txtPrice = priceText.AddComponent<UnityEngine.UI.Text>();
                 
                 rectPriceText.SetParent(price.transform);
                 rectPriceText.sizeDelta = new Vector2(0, 0);
@@ -272,7 +272,7 @@ public class ShopScript : MonoBehaviour
                 txtPrice.color = SecondPriceTextColor;
                 itemIndex++;
                 // ShopItemsUI must be assigned, and it gains a plate on every LoadShopData call.
-                ShopItemsUI.Add(pl);
+                ShopItemsUI.Add(plate);
             }
         }
     }

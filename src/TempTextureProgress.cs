@@ -31,18 +31,18 @@ public class TempTextureProgress : MonoBehaviour {
     Sprite CreateNewLifeSprite() {
         // The width is truncated, but kept at least 1 pixel, as Unity rejects a zero-width texture.
         // A 200-pixel texture at progress 0.37 gives a 74-pixel copy.
-        var x = new Texture2D(Mathf.Max(1, (int)(lifeTexture.width * progress)),lifeTexture.height);
+        var texture = new Texture2D(Mathf.Max(1, (int)(lifeTexture.width * progress)),lifeTexture.height);
 
-        for (var i = 0; i < x.height; i++){
-            for (var j = 0; j < x.width; j++) {
-                x.SetPixel(j,i, lifeTexture.GetPixel(j,i));
+        for (var i = 0; i < texture.height; i++){
+            for (var j = 0; j < texture.width; j++) {
+                texture.SetPixel(j,i, lifeTexture.GetPixel(j,i));
             }    
         }       
         
-        x.Apply();
+        texture.Apply();
         
         // The pivot sits at the middle of the left edge, so the bar stays anchored on the left as
         // it shrinks.
-        return Sprite.Create(x,new Rect(0,0,x.width, x.height), new Vector2(0,0.5f) );
+        return Sprite.Create(texture,new Rect(0,0,texture.width, texture.height), new Vector2(0,0.5f) );
     }
 }

@@ -64,8 +64,8 @@ namespace FENLEDEX
 			List<GachaVisualData> visualDataList;
 			// Returns the main prize and fills visualDataList for the other cubes. On null nothing
 			// is disabled and the click does nothing.
-			GachaVisualData mShard = GachaMenuController.Instance.GetResult(out visualDataList);
-			if(mShard == null)
+			GachaVisualData mainPrize = GachaMenuController.Instance.GetResult(out visualDataList);
+			if(mainPrize == null)
 				return;
 
 			// Every button and particle effect under the grandparent is stopped so no second draw
@@ -80,7 +80,7 @@ namespace FENLEDEX
 			// The target keeps world x and y at 0 and sits 14 units lower on z than this button.
 			StartCoroutine(FlightToCenter(
 				new FlightIconData(
-				CreateIcon(mShard, transform.parent).transform, 
+				CreateIcon(mainPrize, transform.parent).transform, 
 				new Vector3(0f, 0f, transform.position.z - 14f))));
 
 			StartCoroutine(DelayOther(visualDataList));
@@ -89,14 +89,14 @@ namespace FENLEDEX
 		/// <summary>
 		/// Создаёт иконку выигрыша гачи
 		/// </summary>
-		private static GameObject CreateIcon(GachaVisualData visualData, Transform _T)
+		private static GameObject CreateIcon(GachaVisualData visualData, Transform parent)
 		{
 			GachaWinIcon winIcon = Instantiate(GachaMenuController.Instance.winIconPrefab) as GachaWinIcon;
 			winIcon.Init(visualData.icon, visualData.value);
 			// The icon is placed one unit further along z than its parent and moved to the first
 			// sibling, so it draws before the parent's other children.
-			winIcon.transform.position = _T.position + Vector3.forward;
-			winIcon.transform.SetParent(_T);
+			winIcon.transform.position = parent.position + Vector3.forward;
+			winIcon.transform.SetParent(parent);
 			winIcon.transform.SetAsFirstSibling();
 			winIcon.GetComponent<RectTransform>().pivot = Vector2.one/2f;
 			winIcon.GetComponent<RectTransform>().sizeDelta = new Vector2(80, 80);

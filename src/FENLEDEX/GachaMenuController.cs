@@ -237,8 +237,8 @@ namespace FENLEDEX
         public void ShowPrizePopUp(GachaWinIcon winIcon)
         {
             var value = winIcon.transform.GetChild(0).GetComponent<Text>().text;
-            var prize = Instantiate(winPopUp) as GachaWinPopUp;
-            prize.Init(winIcon.GetComponent<Image>().sprite, value, false);
+            var popUp = Instantiate(winPopUp) as GachaWinPopUp;
+            popUp.Init(winIcon.GetComponent<Image>().sprite, value, false);
             Destroy(winIcon.gameObject);
             // The award goes to the prize from the last GetResult, not to the clicked icon's
             // entry.
@@ -314,9 +314,9 @@ namespace FENLEDEX
                 if (anim != null) { anim.SetTrigger("close"); }
             }
 
-            foreach (var init in FindObjectsOfType<GachaWinIcon>())
+            foreach (var winIcon in FindObjectsOfType<GachaWinIcon>())
             {
-                Destroy(init.gameObject);
+                Destroy(winIcon.gameObject);
             }
         }
 
