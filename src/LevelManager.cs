@@ -529,7 +529,7 @@ public class LevelManager
 	
 	private bool GetRandomBoolValue ()
 	{
-		return (UnityEngine.Random.Range (0.0f, 2.0f) < 1) ? true : false;
+		return UnityEngine.Random.Range (0.0f, 2.0f) < 1;
 	}
 
 	/// <summary>

@@ -118,7 +118,7 @@ public class LevelSelector : MonoBehaviour
     bool IsLevelEnabled(int levelIndex)
     {
         int wonLevelsCount = mapData.stagesData["Stage_" + stageID].winLevels;
-        return wonLevelsCount >= levelIndex ? true : wonLevelsCount + 1 < levelIndex ? false : true;
+        return levelIndex <= wonLevelsCount + 1;
     }
 
     int GetWonStarsCountInLevel(int levelIndex)

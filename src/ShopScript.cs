@@ -263,8 +263,7 @@ public class ShopScript : MonoBehaviour
                 rectPriceText.offsetMin = new Vector2(0, 0);
                 rectPriceText.offsetMax = new Vector2(0, 0);
 
-                var prefixStr = string.Empty;
-                txtPrice.text = prefixStr + currentData.Price.ToUpper();
+                txtPrice.text = currentData.Price.ToUpper();
                 txtPrice.font = FontGUI;
                 txtPrice.resizeTextMaxSize = 24;
                 txtPrice.alignment = TextAnchor.MiddleCenter;

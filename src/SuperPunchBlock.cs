@@ -238,13 +238,12 @@ class SuperPunchBlock {
     /// "LEVEL_2", "STAGE_0", "STAR_3", Weapon) gives "c|Weapon|s|LEVEL_2|STAGE_0|STAR_3".
     /// </summary>
     public static string CreateKey(string charactedId, string style, string level, string stage, string stars, BlockIconType blockType) {
-        string ret = charactedId + "|"
+        return charactedId + "|"
             + blockType + "|"
             + style + "|" 
             + level + "|" 
             + stage + "|" +
             stars;
-        return ret;
     }
 
     /// <summary>

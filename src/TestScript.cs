@@ -106,8 +106,7 @@ public class TestScript : MonoBehaviour
             
         }
 
-        T pS = JsonConvert.DeserializeObject<T>(settings_string);
-        return pS;
+        return JsonConvert.DeserializeObject<T>(settings_string);
     }
 
     public void Save<T>(T obj, string pref)

@@ -572,7 +572,6 @@ public class UserDataManager
                    null);
 
                 up.ProcessUpgradeFinish();
-                up = null;
             }
             else
             {
@@ -615,7 +614,6 @@ public class UserDataManager
                        null);
 
                     up.ProcessUpgradeFinish();
-                    up = null;
                 }
                 else
                 {

@@ -71,9 +71,9 @@ namespace FENLEDEX
 
         void UpdateTryNum()
         {
-            tryNumField.text = _try == 0 ? Localizator.Translate("FreeTry") : Localizator.Translate(_try.ToString()) + Localizator.Translate("TryCost");
+            tryNumField.text = _try == Tries.First ? Localizator.Translate("FreeTry") : Localizator.Translate(_try.ToString()) + Localizator.Translate("TryCost");
             tryPriceIcon.SetActive(_try != Tries.First);
-            tryPriceField.text = _try == 0 ? string.Empty : GetTryPrice().ToString();
+            tryPriceField.text = _try == Tries.First ? string.Empty : GetTryPrice().ToString();
 
             // Each text is sized to its preferred width so the row can be centred as one block.
             tryNumField.GetComponent<RectTransform>().sizeDelta = new Vector2(tryNumField.preferredWidth, tryNumField.rectTransform.rect.height);
@@ -170,8 +170,7 @@ namespace FENLEDEX
         {
             if (g.type != GachaData.GachaType.gold)
             {
-                int idx = (int)g.spType;
-                return spIcons[idx];
+                return spIcons[(int)g.spType];
             }
             return goldIcon;
 
@@ -293,8 +292,7 @@ namespace FENLEDEX
         public int GetTryPrice()
         {
             float price = _try == Tries.Second ? 50 : 25;
-            var result = (int)_try + Mathf.RoundToInt(_gachaData.averageSP_per_Levels[levelNum - 1] / price) * stageNum;
-            return result;
+            return (int)_try + Mathf.RoundToInt(_gachaData.averageSP_per_Levels[levelNum - 1] / price) * stageNum;
         }
 
         /// <summary>
@@ -331,7 +329,7 @@ namespace FENLEDEX
         /// </summary>
         public void AdroidBackButtonClick()
         {
-            if (_try != 0) { ExitGacha(); }
+            if (_try != Tries.First) { ExitGacha(); }
         }
 
     }

@@ -39,7 +39,6 @@ namespace Assets.Fennec
         static string HashPassword(string password)
         {
             byte[] passwordBytes = Encoding.UTF8.GetBytes(password);
-            string hashedPassword = null;
 
             using (var sha1 = SHA1.Create())
             {
@@ -50,10 +49,8 @@ namespace Assets.Fennec
                 {
                     sb.AppendFormat("{0:x2}", h);
                 }
-                hashedPassword = sb.ToString();
+                return sb.ToString();
             }
-
-            return hashedPassword;
         }
     }
 }
