@@ -284,8 +284,8 @@ public class BattlePreviewWindowScript : MonoBehaviour {
 
 	private int[] GetPlayer2SuperPunchData(CharacterData opponent)
 	{
-		int selectedStyleKey = SuperPunchManager.Instance.GetStyleIndexByKey(opponent.selectedStyle);
-		int currentSPLevel = opponent.superPunchData.styles[selectedStyleKey].currentLevel;
+		int selectedStyleIndex = SuperPunchManager.Instance.GetStyleIndexByKey(opponent.selectedStyle);
+		int currentSPLevel = opponent.superPunchData.styles[selectedStyleIndex].currentLevel;
 		// Damage is truncated to an int before use as a float.
 		float totalDamage = (int)opponent.totalDamage;
 		float[] superPKoeffs = new float[]{SuperPunchManager.KOEF_1, SuperPunchManager.KOEF_2, SuperPunchManager.KOEF_3};

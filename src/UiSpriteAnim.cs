@@ -17,7 +17,7 @@ public class UiSpriteAnim : MonoBehaviour
     private int stageNumber;
 
 	private Texture2D[] textures;
-	private int i;
+	private int frameIndex;
 
     private bool forward = true;
 
@@ -40,7 +40,7 @@ public class UiSpriteAnim : MonoBehaviour
 
         textures = Resources.LoadAll<Texture2D>(folderName);
 
-		// With zero or one frame no coroutine starts and i stays 0.
+		// With zero or one frame no coroutine starts and frameIndex stays 0.
 		if (textures.Length <= 1) {
 			return;
 		}
@@ -51,37 +51,37 @@ public class UiSpriteAnim : MonoBehaviour
 
 	private IEnumerator FramesCount()
 	{
-		// i never goes below 0, so this loop runs for the component's lifetime.
-		while (i > -2)
+		// frameIndex never goes below 0, so this loop runs for the component's lifetime.
+		while (frameIndex > -2)
 		{
 			yield return new WaitForSeconds(delay);
             if (stageNumber != 2)
             {
-                i++;
-                if (i == textures.Length)
+                frameIndex++;
+                if (frameIndex == textures.Length)
                 {
-                    i = 0;
+                    frameIndex = 0;
                 }
             }
             else
             {
                 //Forv Reverse
-                if (i == textures.Length - 1)
+                if (frameIndex == textures.Length - 1)
                 {
                     // Back and forth over 4 frames shows 0,1,2,3,2,1,0,1 and so on.
                     forward = false;
                 }
-                if (i == 0)
+                if (frameIndex == 0)
                 {
                     forward = true;
                 }
                 if (forward)
                 {
-                    i++;
+                    frameIndex++;
                 }
                 else
                 {
-                    i--;
+                    frameIndex--;
                 }
             }
 		}
@@ -90,7 +90,7 @@ public class UiSpriteAnim : MonoBehaviour
 	private void OnGUI()
 	{
 		if (textures.Length > 0)
-			GUI.DrawTexture(rect, textures[i]);
+			GUI.DrawTexture(rect, textures[frameIndex]);
 	}
 
 }

@@ -69,12 +69,12 @@ public class VictoryWindowScript : MonoBehaviour {
 	}
 
 	public void OnShareClick() {
-        string simulationName = Localizator.Translate(LevelManager.instance.GetOpponentCharacterManager().characterData.nameId);
+        string opponentName = Localizator.Translate(LevelManager.instance.GetOpponentCharacterManager().characterData.nameId);
         if (starsCount == 3) {
-            FacebookController.Victory3Stars(simulationName, score);
+            FacebookController.Victory3Stars(opponentName, score);
         } else {
             if (!ObscuredPrefs.GetBool("FirstWin", false)) {
-                FacebookController.FirstWin(simulationName, score, starsCount);
+                FacebookController.FirstWin(opponentName, score, starsCount);
                 
             }
         }

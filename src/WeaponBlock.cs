@@ -31,12 +31,9 @@ class WeaponBlock : SuperPunchBlock {
 
         Transform iconObject = block.transform.FindChild("Icon");
 
-        Transform star1Filled_ = iconObject.FindChild("Star1");
-        Transform star2Filled_ = iconObject.FindChild("Star2");
-        Transform star3Filled_ = iconObject.FindChild("Star3");
-        star1Filled = star1Filled_.FindChild("Star1Filled").GetComponent<UnityEngine.UI.Image>();
-        star2Filled = star2Filled_.FindChild("Star2Filled").GetComponent<UnityEngine.UI.Image>();
-        star3Filled = star3Filled_.FindChild("Star3Filled").GetComponent<UnityEngine.UI.Image>();
+        star1Filled = iconObject.FindChild("Star1").FindChild("Star1Filled").GetComponent<UnityEngine.UI.Image>();
+        star2Filled = iconObject.FindChild("Star2").FindChild("Star2Filled").GetComponent<UnityEngine.UI.Image>();
+        star3Filled = iconObject.FindChild("Star3").FindChild("Star3Filled").GetComponent<UnityEngine.UI.Image>();
       
         WeaponImage = iconObject.transform.FindChild("WeaponImage").GetComponent<UnityEngine.UI.Image>();
     }

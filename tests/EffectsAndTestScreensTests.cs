@@ -20,7 +20,7 @@ public class EffectsAndTestScreensTests
 
     static T At<T>(GameObject root, string path) where T : Component => root.transform.FindChild(path).GetComponent<T>();
 
-    static int Frame(UiSpriteAnim anim) => (int)typeof(UiSpriteAnim).GetField("i", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(anim);
+    static int Frame(UiSpriteAnim anim) => (int)typeof(UiSpriteAnim).GetField("frameIndex", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(anim);
 
     /// <summary>The values a reading takes frame after frame, repeats dropped.</summary>
     static List<T> Over<T>(int frames, System.Func<T> read)
